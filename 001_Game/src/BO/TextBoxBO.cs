@@ -1,0 +1,47 @@
+using System;
+
+namespace Game.BO
+{
+    [Serializable]
+    public class TextBoxBO : InterfaceComponentBO
+    {
+        #region private variables
+        /// <summary>
+        /// OriginalText and Text are separate fields. Setting one never changes the other, and both
+        /// are null until set.
+        /// </summary>
+        private string _originalText;
+        private string _text;
+        private bool _textIsWraped;
+        #endregion
+
+        #region methods
+        #endregion
+
+        #region properties
+        public string OriginalText
+        {
+            get { return _originalText; }
+            set { _originalText = value; }
+        }
+
+        public string Text
+        {
+            get { return _text; }
+            set { _text = value; }
+        }
+
+        public bool TextIsWraped
+        {
+            get { return _textIsWraped; }
+            set { _textIsWraped = value; }
+        }
+        #endregion
+
+        #region fields
+        #endregion
+
+        #region constructor
+        #endregion
+    }
+}
