@@ -3061,10 +3061,10 @@ technique shadowed
             //Render to our shadow Map
             Depth.GetCamera().SetMatrix(mView);
             Depth.GetCamera().SetCustomProjection(mProj);
-            // This uses the name g_nCurrentSplit, while the effects declare g_fCurrentSplit.
-            Shadow.SetEffectParamFloat("g_nCurrentSplit", nSplit);
-            ShadowActor.SetEffectParamFloat("g_nCurrentSplit", nSplit);
-            ShadowMiniMesh.SetEffectParamFloat("g_nCurrentSplit", nSplit);
+            // Every effect declares the split index as g_fCurrentSplit.
+            Shadow.SetEffectParamFloat("g_fCurrentSplit", nSplit);
+            ShadowActor.SetEffectParamFloat("g_fCurrentSplit", nSplit);
+            ShadowMiniMesh.SetEffectParamFloat("g_fCurrentSplit", nSplit);
             // Only the first split clears the surface. Later splits keep what is already there
             // because each one writes into its own colour channel of the same texture.
             Depth.StartRender(nSplit > 0);
