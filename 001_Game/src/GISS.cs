@@ -864,6 +864,9 @@ namespace Game
                 case "Hide":
                     DoHideCommand(eventt);
                     break;
+                case "HideGroup":
+                    DoHideGroupCommand(eventt);
+                    break;
                 case "Quit":
                     DoQuitCommand(eventt, gameStateBo);
                     break;
@@ -901,12 +904,12 @@ namespace Game
                     DoSetSelectionCommand(eventt, gameSettings);
                     break;
                 case "Run":
-                    DoRunCommand(eventt, gameInfo, gameStateBo);
+                    DoRunCommand(eventt, gameInfo, gameStateBo, modHandler);
                     break;
             }
         }
         
-        public static void DoRunCommand(EventBO eventt, GameInfoBO gameInfo, GameStateBO gameStateBo)
+        public static void DoRunCommand(EventBO eventt, GameInfoBO gameInfo, GameStateBO gameStateBo, ModHandler modHandler)
         {
             switch (eventt.Parameter1)
             {
@@ -922,12 +925,14 @@ namespace Game
                             break;
                     }
                     break;
-                // A mission is going to be started
+                // A mission is going to be started: the current mission of the selected colony
                 case "mission":
+                    gameInfo.SelectedMap = modHandler.CampaignHandler.GetCampaignByColony(gameInfo.SelectedColonyID).GetMissionByNr(gameInfo.CurrentMissionNr).FileName;
                     gameStateBo.ShowMainMenu = false;
                     break;
-                // A colonygame is going to be started
+                // A colonygame is going to be started: the one selected in the list Parameter3
                 case "colonygame":
+                    gameInfo.SelectedMap = modHandler.ColonyGamesHandler.GetColonyGameByNr(int.Parse(InterfaceHandler.GetListById(eventt.Parameter3).GetSelectedValue())).FileName;
                     gameStateBo.ShowMainMenu = false;
                     break;
                 // The mainmenu should be shown
@@ -1222,7 +1227,7 @@ namespace Game
             switch (eventt.Parameter2)
             {
                 case "selectedcolony":
-                    gameInfo.SelectedColony = eventt.Parameter3;
+                    gameInfo.SelectedColonyID = int.Parse(eventt.Parameter3);
                     break;
                 case "difficultylevel":
                     gameInfo.DifficultyLevel = eventt.Parameter3;

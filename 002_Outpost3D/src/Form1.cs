@@ -95,7 +95,7 @@ namespace Outpost3D
             _shadowGen = new ShadowGen.ShadowGenEngine(_colorBuffer.GetTexture());
             _shadowGen.InitDirShadowMapping(1024,
                                             new TV_3DVECTOR(0.8f, -1.0f, 0.5f),
-                                            ShadowGen.ShadowGenEngine.GaussianBlurMode.GB_MEDIUM,
+                                            ShadowGen.ShadowGenEngine.GaussianBlurMode.Tap9,
                                             4);
             _shadowGen.SetUpdateTime = 7.0f;
             _shadowGen.ShadowExtraDistance = 200.0f;
@@ -183,7 +183,9 @@ namespace Outpost3D
 
         private void Form1_Load(object sender, System.EventArgs e)
         {
-            //Show
+            // Under Mono the window is only mapped once Load returns, which this loop never does:
+            // hiding it first makes Show map it now.
+            Hide();
             Show();
 
             // This loop is the whole game loop and runs inside the Load event.
@@ -484,7 +486,7 @@ namespace Outpost3D
                                                        _landscapeHandler.GetHeight(unit.Path.GetNode(j)) + 1,
                                                        unit.Path.GetNode(j).z,
                                                        unit.Path.GetNode((j + 1)).x,
-                                                       _landscapeHandler.GetHeight(unit.Path.GetNode(j)) + 1,
+                                                       _landscapeHandler.GetHeight(unit.Path.GetNode((j + 1))) + 1,
                                                        unit.Path.GetNode((j + 1)).z,
                                                        _core.Globals.RGBA(1, 1, 1, 0.1f));
                         }
@@ -556,7 +558,7 @@ namespace Outpost3D
             pic3DRenderingBox.Height = this.Height - 34;
 
             // ScreenSize is also refreshed every frame in the game loop.
-            if (_core.TV != null)
+            if (_core?.TV != null)
             _gameSettings.ScreenSize = new TV_2DVECTOR(_core.TV.GetViewport().GetWidth(),
                                                        _core.TV.GetViewport().GetHeight());
         }

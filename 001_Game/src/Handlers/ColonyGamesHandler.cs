@@ -36,6 +36,21 @@ namespace Game.Handlers
             }
         }
 
+        /// <summary>
+        /// The colony game with that number, or null.
+        /// </summary>
+        public ColonyGameBO GetColonyGameByNr(int nr)
+        {
+            for (int i = 0; i < LstColonyGame.Count; i++)
+            {
+                if (LstColonyGame[i].Nr == nr)
+                {
+                    return LstColonyGame[i];
+                }
+            }
+            return null;
+        }
+
         public void AddColonyGamesToInterface()
         {
             // A single EventBO is reused, with every field overwritten before each call.

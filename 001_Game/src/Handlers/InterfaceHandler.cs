@@ -691,18 +691,17 @@ namespace Game.Handlers
             {
                 XmlNode nodeAlignment = xmlNodeInterfaceComponent.SelectSingleNode("alignment");
 
-                // The fallbacks here are "left" for vertical and "top" for horizontal. Code that
-                // compares these strings should expect those exact values when an attribute is
-                // absent.
+                // The fallbacks here are "top" for vertical and "left" for horizontal, the values
+                // GISS compares these strings with.
                 if (nodeAlignment.Attributes["vertical"] != null)
                     newComponent.VerticalAlignment = nodeAlignment.Attributes["vertical"].Value;
                 else
-                    newComponent.VerticalAlignment = "left";
+                    newComponent.VerticalAlignment = "top";
 
                 if (nodeAlignment.Attributes["horizontal"] != null)
                     newComponent.HorizontalAlignment = nodeAlignment.Attributes["horizontal"].Value;
                 else
-                    newComponent.HorizontalAlignment = "top";
+                    newComponent.HorizontalAlignment = "left";
             }
 
             // Dimensions
@@ -833,6 +832,8 @@ namespace Game.Handlers
             XmlNode nodeText = xmlNodeInterfaceButton.SelectSingleNode("text");
             if (nodeText != null)
             {                
+                // OriginalText keeps the text as loaded, for RestoreText.
+                newButton.OriginalText = nodeText.Attributes["text"].Value;
                 newButton.Text = nodeText.Attributes["text"].Value;
             }
 
@@ -931,7 +932,7 @@ namespace Game.Handlers
                     }
 
                     // filling item´s events
-                    AddEvents(nodeItems, newItem.LstEvents);
+                    AddEvents(nodeListItem, newItem.LstEvents);
 
                     newList.LstItems.Add(newItem);
                 }

@@ -1,0 +1,10 @@
+using System;
+using Game.Base;
+
+namespace Game.BO
+{
+    [Serializable]
+    public class StructureBO : ModelBase
+    {
+    }
+}

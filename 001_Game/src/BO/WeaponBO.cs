@@ -1,0 +1,9 @@
+using System;
+
+namespace Game.BO
+{
+    [Serializable]
+    public class WeaponBO
+    {
+    }
+}
