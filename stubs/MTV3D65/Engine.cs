@@ -505,7 +505,6 @@ namespace MTV3D65
         }
 
         public void EnableLight(int light, bool enable) { _enabled[light - 1] = enable; }
-        public bool IsLightEnabled(int light) { return _enabled[light - 1]; }
     }
 
     public class TVInputEngine

@@ -154,7 +154,6 @@ namespace MTV3D65
         public void SetRotation(float x, float y, float z) { _rotation = new TV_3DVECTOR(x, y, z); }
         public TV_3DVECTOR GetRotation() { return _rotation; }
         public void SetScale(float x, float y, float z) { _scale = new TV_3DVECTOR(x, y, z); }
-        public TV_3DVECTOR GetScale() { return _scale; }
         public void SetTexture(int texture) { _texture = texture; }
         public void SetMaterial(int material) { _material = material; }
         public void SetLightingMode(CONST_TV_LIGHTINGMODE mode) { }

@@ -74,6 +74,5 @@ namespace Game.Handlers
         }
 
         public TVCamera Camera { get { return _camera; } }
-        public TV_3DVECTOR Target { get { return _target; } }
     }
 }

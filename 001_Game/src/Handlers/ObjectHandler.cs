@@ -37,7 +37,5 @@ namespace Game.Handlers
             if (_markerVisible)
                 _marker.Render();
         }
-
-        public TVMesh Marker { get { return _marker; } }
     }
 }

@@ -127,14 +127,15 @@ namespace Game.Handlers
         }
 
         /// <summary>
-        /// A moving unit stops while one of its whiskers meets a unit of higher road priority.
+        /// A moving unit gives way while one of its whiskers meets a moving unit of higher road
+        /// priority.
         /// </summary>
         private bool IsWayBlocked(UnitBO unit)
         {
             List<TV_3DVECTOR> whiskers = GetUnitWhiskers(unit);
             for (int i = 0; i < UnitList.Count; i++)
             {
-                if (UnitList[i] == unit || UnitList[i].RoadPriority <= unit.RoadPriority)
+                if (UnitList[i] == unit || !UnitList[i].IsMoving || UnitList[i].RoadPriority <= unit.RoadPriority)
                     continue;
                 TV_3DVECTOR other = UnitList[i].Model.GetPosition();
                 for (int j = 0; j < whiskers.Count; j++)
