@@ -39,16 +39,23 @@ namespace Game.General
         }
 
         /// <summary>
-        /// The mod file's templates under the given path (such as "units/unit"), by their name.
+        /// The mod file, read as ColonyGamesHandler reads it.
         /// </summary>
-        public static Dictionary<string, XmlNode> LoadTemplates(string gamePath, string modFile, string path)
+        public static XmlDocument LoadModFile(string gamePath, string modFile)
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.Load(gamePath + "\\Mods\\" + modFile);
+            return doc;
+        }
 
+        /// <summary>
+        /// The mod file's templates under the given path (such as "units/unit"), by their name.
+        /// </summary>
+        public static Dictionary<string, XmlNode> LoadTemplates(string gamePath, string modFile, string path)
+        {
             Dictionary<string, XmlNode> templates = new Dictionary<string, XmlNode>();
-            foreach (XmlNode node in doc.DocumentElement.SelectNodes("/op3Dmodfile/" + path))
+            foreach (XmlNode node in LoadModFile(gamePath, modFile).DocumentElement.SelectNodes("/op3Dmodfile/" + path))
                 templates[node.Attributes["name"].Value] = node;
             return templates;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Game.BO;
+using Game.General;
 
 namespace Game.Handlers
 {
@@ -15,11 +16,7 @@ namespace Game.Handlers
 
         public void Load(string gamePath, string modFile)
         {
-            XmlDocument doc = new XmlDocument();
-            doc.XmlResolver = null;
-            doc.Load(gamePath + "\\Mods\\" + modFile);
-
-            foreach (XmlNode nodeCampaign in doc.DocumentElement.SelectNodes("/op3Dmodfile/campaigns/campaign"))
+            foreach (XmlNode nodeCampaign in Helper.LoadModFile(gamePath, modFile).DocumentElement.SelectNodes("/op3Dmodfile/campaigns/campaign"))
             {
                 CampaignBO campaign = new CampaignBO();
                 campaign.Colony = int.Parse(nodeCampaign.Attributes["colony"].Value);

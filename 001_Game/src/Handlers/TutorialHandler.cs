@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Game.BO;
+using Game.General;
 
 namespace Game.Handlers
 {
@@ -12,11 +13,7 @@ namespace Game.Handlers
 
         public void Load(string gamePath, string modFile)
         {
-            XmlDocument doc = new XmlDocument();
-            doc.XmlResolver = null;
-            doc.Load(gamePath + "\\Mods\\" + modFile);
-
-            foreach (XmlNode node in doc.DocumentElement.SelectNodes("/op3Dmodfile/tutorials/tutorial"))
+            foreach (XmlNode node in Helper.LoadModFile(gamePath, modFile).DocumentElement.SelectNodes("/op3Dmodfile/tutorials/tutorial"))
             {
                 TutorialBO tutorial = new TutorialBO();
                 tutorial.FileName = node.Attributes["filename"].Value;
