@@ -135,13 +135,11 @@ namespace MTV3D65
         private static readonly TV_3DVECTOR Up = new TV_3DVECTOR(0, 1, 0);
         private TV_3DVECTOR _position;
         private TV_3DVECTOR _lookAt = new TV_3DVECTOR(0, 0, 1);
-        private TV_3DVECTOR _rotation;
         private float _fieldOfView = 60, _nearPlane = 1, _farPlane = 1000;
         private TV_3DMATRIX _matrix, _projection;
 
         public TV_3DVECTOR GetPosition() { return _position; }
         public TV_3DVECTOR GetLookAt() { return _lookAt; }
-        public TV_3DVECTOR GetRotation() { return _rotation; }
         public float GetFieldOfView() { return _fieldOfView; }
         public float GetNearPlane() { return _nearPlane; }
         public float GetFarPlane() { return _farPlane; }
@@ -162,7 +160,6 @@ namespace MTV3D65
         /// <summary>Pitch (x) and yaw (y) in degrees; 0,0,0 looks along +z.</summary>
         public void SetRotation(float x, float y, float z)
         {
-            _rotation = new TV_3DVECTOR(x, y, z);
             double pitch = x * Math.PI / 180, yaw = y * Math.PI / 180;
             _lookAt = _position + new TV_3DVECTOR((float)(Math.Sin(yaw) * Math.Cos(pitch)), (float)-Math.Sin(pitch), (float)(Math.Cos(yaw) * Math.Cos(pitch)));
         }

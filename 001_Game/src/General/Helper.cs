@@ -60,6 +60,19 @@ namespace Game.General
             return templates;
         }
 
+        /// <summary>
+        /// A mesh named name for a template's model, with the given material, tagged with its
+        /// 1-based index in its handler's list.
+        /// </summary>
+        public static TVMesh CreateModel(TVScene scene, string gamePath, string name, XmlNode template, int material, int tag)
+        {
+            TVMesh model = scene.CreateMeshBuilder(name);
+            model.LoadTVM(gamePath + "\\Models\\" + template.Attributes["model"].Value, false);
+            model.SetMaterial(material);
+            model.SetTag(tag.ToString());
+            return model;
+        }
+
         public static float ReadFloat(XmlNode node, string attribute)
         {
             return float.Parse(node.Attributes[attribute].Value);

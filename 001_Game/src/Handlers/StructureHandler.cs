@@ -36,11 +36,9 @@ namespace Game.Handlers
                 TV_2DVECTOR cell = map.LstStartStructures[i].Position;
 
                 StructureBO structure = new StructureBO();
-                structure.Model = core.Scene.CreateMeshBuilder("Structure:" + map.LstStartStructures[i].Template);
-                structure.Model.LoadTVM(gamePath + "\\Models\\" + template.Attributes["model"].Value, false);
+                structure.Model = Helper.CreateModel(core.Scene, gamePath, "Structure:" + map.LstStartStructures[i].Template, template,
+                    materialHandler.MaterialCollectionLandscape.LandscapeMaterial, StructureList.Count + 1);
                 structure.Model.SetScale(width * Common.GridSize(), Common.GridSize(), depth * Common.GridSize());
-                structure.Model.SetMaterial(materialHandler.MaterialCollectionLandscape.LandscapeMaterial);
-                structure.Model.SetTag((StructureList.Count + 1).ToString());
                 TV_3DVECTOR corner = Helper.ConvertGridPositionToPosition(cell, false);
                 structure.Model.SetPosition(corner.x + width * Common.GridSize() * 0.5f, map.Altitude, corner.z + depth * Common.GridSize() * 0.5f);
 

@@ -38,11 +38,9 @@ namespace Game.Handlers
             {
                 XmlNode template = _templates[map.LstStartUnits[i].Template];
                 UnitBO unit = new UnitBO();
-                unit.Model = core.Scene.CreateMeshBuilder("Unit:" + map.LstStartUnits[i].Template);
-                unit.Model.LoadTVM(gamePath + "\\Models\\" + template.Attributes["model"].Value, false);
+                unit.Model = Helper.CreateModel(core.Scene, gamePath, "Unit:" + map.LstStartUnits[i].Template, template,
+                    materialHandler.MaterialCollectionLandscape.LandscapeMaterial, UnitList.Count + 1);
                 unit.Model.SetScale(Common.GridSize() * 0.6f, Common.GridSize() * 0.6f, Common.GridSize() * 0.6f);
-                unit.Model.SetMaterial(materialHandler.MaterialCollectionLandscape.LandscapeMaterial);
-                unit.Model.SetTag((UnitList.Count + 1).ToString());
                 TV_3DVECTOR position = Helper.ConvertGridPositionToPosition(map.LstStartUnits[i].Position, true);
                 unit.Model.SetPosition(position.x, map.Altitude, position.z);
                 unit.MaxSpeed = Helper.ReadFloat(template, "maxspeed");
