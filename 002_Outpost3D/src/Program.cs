@@ -8,7 +8,8 @@ namespace Outpost3D
         [STAThread]
         static void Main()
         {
-            Application.Run(new Form1());
+            // Form1's Load runs the whole game loop, so Show returns once the game has ended.
+            new Form1().Show();
         }
     }
 }

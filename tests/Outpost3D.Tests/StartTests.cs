@@ -13,7 +13,7 @@ namespace Outpost3D.Tests
         private static readonly Color ButtonColor = Color.FromArgb(26, 76, 38);
 
         [Fact]
-        public void TheProgramStartsAndDrawsTheMainMenuOnScreen()
+        public void TheProgramStartsDrawsTheMainMenuAndEndsWhenItsWindowIsClosed()
         {
             // As the README starts it: mono on the exe, beside which the game data lies.
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Outpost3D.exe");
@@ -27,8 +27,10 @@ namespace Outpost3D.Tests
                 }
                 Assert.False(game.HasExited);
                 Assert.True(buttonPixels >= 1000);
-                game.CloseMainWindow();
+                // The window manager's close box, as wmctrl works it.
+                Process.Start("wmctrl", "-c \"Outpost 3D\"").WaitForExit();
                 Assert.True(game.WaitForExit(10000));
+                Assert.Equal(0, game.ExitCode);
             }
         }
 
