@@ -930,9 +930,11 @@ namespace Game
                     gameInfo.SelectedMap = modHandler.CampaignHandler.GetCampaignByColony(gameInfo.SelectedColonyID).GetMissionByNr(gameInfo.CurrentMissionNr).FileName;
                     gameStateBo.ShowMainMenu = false;
                     break;
-                // A colonygame is going to be started: the one selected in the list Parameter3
+                // A colonygame is going to be started: the one selected in the list Parameter3,
+                // or no map when nothing is selected
                 case "colonygame":
-                    gameInfo.SelectedMap = modHandler.ColonyGamesHandler.GetColonyGameByNr(int.Parse(InterfaceHandler.GetListById(eventt.Parameter3).GetSelectedValue())).FileName;
+                    string colonyGameNr = InterfaceHandler.GetListById(eventt.Parameter3).GetSelectedValue();
+                    gameInfo.SelectedMap = colonyGameNr == "" ? "" : modHandler.ColonyGamesHandler.GetColonyGameByNr(int.Parse(colonyGameNr)).FileName;
                     gameStateBo.ShowMainMenu = false;
                     break;
                 // The mainmenu should be shown

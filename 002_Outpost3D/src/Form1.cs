@@ -197,7 +197,7 @@ namespace Outpost3D
                 // _handlersLoaded stays true and every pass renders a frame.
                 if (_handlersLoaded)
                 {
-                    if (!_gameState.ShowMainMenu)
+                    if (!_gameState.ShowMainMenu && _mapHandler.IsMapLoaded)
                     {
                         // This runs only in game, after LoadMap has called InitializeShadowGen.
                         // Before that, _colorBuffer and _shadowGen are not created. The scene is
@@ -443,7 +443,8 @@ namespace Outpost3D
             }
             else
             {
-                _shadowGen.Render();
+                if (_mapHandler.IsMapLoaded)
+                    _shadowGen.Render();
 
                 for (int i = 0; i < _unitHandler.UnitList.Count; i++)
                 {

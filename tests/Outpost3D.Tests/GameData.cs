@@ -80,6 +80,14 @@ namespace Outpost3D.Tests
             GISS.DrawText(Core, Screen);
         }
 
+        /// <summary>A list row is as high as "abc" in the list's font.</summary>
+        public float RowHeight()
+        {
+            float width = 0, height = 0;
+            Core.ScreenText.TextureFont_GetTextSize("abc", InterfaceHandler.GetStyleByName("list").Font.ID, ref width, ref height);
+            return height;
+        }
+
         public bool Visible(string interfaceId)
         {
             return InterfaceHandler.GetInterfaceById(interfaceId).Visible;

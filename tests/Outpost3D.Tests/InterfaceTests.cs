@@ -102,7 +102,7 @@ namespace Outpost3D.Tests
             InterfaceHandler.GetInterfaceById("1").Visible = false;
             InterfaceHandler.GetInterfaceById("4").Visible = true;
             _game.Frame(0, 0, false);
-            float row = RowHeight();
+            float row = _game.RowHeight();
             _game.Click(300, (int)(251 + row * 0.5f));
             _game.Click(300, (int)(251 + row * 1.5f));
             Assert.True(notes.LstItems.All(i => i.Selected));
@@ -121,7 +121,7 @@ namespace Outpost3D.Tests
         {
             _game.Click(400, 215);
             // The tutorial panel (420 by 300) spans y 150-450; its list starts at y 200.
-            float row = RowHeight();
+            float row = _game.RowHeight();
             _game.Click(300, (int)(201 + row * 1.5f));
 
             ListBO tutorials = InterfaceHandler.GetListById("lstTutorials");
@@ -210,19 +210,11 @@ namespace Outpost3D.Tests
             _game.Click(775, 570);
             Assert.True(_game.Visible("92"));
 
-            float row = RowHeight();
+            float row = _game.RowHeight();
             _game.Click(650, (int)(300 + row * 0.5f));
             Assert.False(_game.Visible("93"));
             _game.Click(650, (int)(300 + row * 1.5f));
             Assert.True(_game.Visible("93"));
-        }
-
-        /// <summary>A list row is as high as "abc" in the list's font.</summary>
-        private float RowHeight()
-        {
-            float width = 0, height = 0;
-            _game.Core.ScreenText.TextureFont_GetTextSize("abc", InterfaceHandler.GetStyleByName("list").Font.ID, ref width, ref height);
-            return height;
         }
     }
 }

@@ -18,7 +18,8 @@ namespace Outpost3D.Tests
     /// The game through Form1 itself: LoadMap, UpdateGame and UpdateMainMenu run on a Form1
     /// whose handlers are made as InitializeHandlers makes them, from a copy of the game data
     /// (InitializeHandlers itself reads the folder of the running exe, here the test host's),
-    /// with the mouse put into its InputHandler.
+    /// with the mouse put into its InputHandler and the game state, info and input shared
+    /// with GameData, so that GameData's clicks work the menus.
     /// </summary>
     public class PlayTests : IDisposable
     {
@@ -42,9 +43,10 @@ namespace Outpost3D.Tests
             scenery.LoadScenery(path, core.Scene, textures.TextureCollectionScenery, materials.MaterialCollectionScenery);
             ObjectHandler objects = new ObjectHandler();
             objects.LoadMarkers(core.Scene, core.Globals);
+            core.InitFonts(InterfaceHandler.LstStyles);
             object[] fields = {
                 "_gamePath", path, "_gameSettings", _data.Settings, "_textureHandler", textures, "_materialHandler", materials,
-                "_inputHandler", new InputHandler(), "_aiHandler", new AIHandler(), "_atmosphereHandler", atmosphere,
+                "_inputHandler", _data.Input, "_gameState", _data.State, "_gameInfo", _data.Info, "_aiHandler", new AIHandler(), "_atmosphereHandler", atmosphere,
                 "_modHandler", _data.Mods, "_lightHandler", lights, "_unitHandler", new UnitHandler(), "_structureHandler", new StructureHandler(),
                 "_sceneryHandler", scenery, "_mapHandler", new MapHandler(), "_landscapeHandler", new LandscapeHandler(core.Scene, path),
                 "_cameraHandler", new CameraHandler(), "_objectHandler", objects, "_selectionHandler", new SelectionHandler() };
@@ -176,6 +178,39 @@ namespace Outpost3D.Tests
             Frame();
 
             Assert.Equal(new[] { 1, 2 }, Field<SelectionHandler>("_selectionHandler").SelectedUnitList);
+        }
+
+        [Fact]
+        public void ARunWithNothingSelectedLoadsNoMapUntilAColonyGameIsChosen()
+        {
+            typeof(Form1).GetField("_handlersLoaded", Private).SetValue(_form, true);
+            MapHandler maps = Field<MapHandler>("_mapHandler");
+            bool inGameWithoutMap = false;
+            // One step a tick, between the frames of Form1's own loop; the clicks are on an 800
+            // by 600 screen (see InterfaceTests).
+            Action[] steps = {
+                () => _data.Click(400, 305),
+                // The colony game list's empty strip, below "Canyon": nothing is selected.
+                () => _data.Click(400, 195),
+                () => { },
+                () => { inGameWithoutMap = !_data.State.ShowMainMenu && !maps.IsMapLoaded && _data.Visible("10"); _data.Click(730, 20); },
+                () => _data.Click(400, 320),
+                () => _data.Click(400, 305),
+                () => _data.Click(400, (int)(161 + _data.RowHeight() * 1.5f)),
+                () => { },
+                () => _data.State.GameIsRunning = false };
+            int step = 0;
+            using (System.Windows.Forms.Timer script = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                script.Tick += (sender, e) => steps[Math.Min(step++, steps.Length - 1)]();
+                script.Start();
+                // Form1_Load runs the game loop until the last step ends it.
+                _form.Show();
+            }
+
+            Assert.True(inGameWithoutMap);
+            Assert.True(maps.IsMapLoaded);
+            Assert.Equal("Canyon.xml", _data.Info.SelectedMap);
         }
 
         [Fact]
