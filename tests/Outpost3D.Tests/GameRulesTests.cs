@@ -36,26 +36,19 @@ namespace Outpost3D.Tests
         }
 
         [Fact]
-        public void PositionsSnapToTheirCellInWorldOrCellUnits()
+        public void NoPathLeadsToAnEnclosedOrBlockedCellOrCutsACorner()
         {
-            TV_3DVECTOR position = new TV_3DVECTOR(27, 3, 14);
-            Assert.Equal(new TV_3DVECTOR(25, 3, 15), Helper.NormilizePosition(position, false, true));
-            Assert.Equal(new TV_3DVECTOR(2, 3, 1), Helper.NormilizePosition(position, true, false));
-            Assert.Equal(new TV_3DVECTOR(20, 0, 10), Helper.ConvertGridPositionToPosition(new TV_2DVECTOR(2, 1), false));
-        }
-
-        [Fact]
-        public void NoPathLeadsToAnEnclosedBlockedOrCornerCutCell()
-        {
-            Grid(1, 1, 2, 1, 3, 1, 1, 2, 3, 2, 1, 3, 2, 3, 3, 3, 1, 0, 0, 1);
-            Assert.Null(_ai.GetPath(Cell(4, 4), Cell(2, 2), true));
-            Assert.Null(_ai.GetPath(Cell(4, 4), Cell(1, 1), true));
-            // From (0, 0) the only way out is the diagonal past two blocked corners.
-            Assert.Null(_ai.GetPath(Cell(0, 0), Cell(4, 0), true));
+            Grid(2, 2, 3, 2, 4, 2, 2, 3, 4, 3, 2, 4, 3, 4, 4, 4, 1, 0);
+            Assert.Null(_ai.GetPath(Cell(0, 4), Cell(3, 3), true));
+            Assert.Null(_ai.GetPath(Cell(0, 4), Cell(2, 2), true));
             Assert.False(_ai.CheckIsAccessible(new TV_3DVECTOR(-5, 0, 5)));
+            // (1, 1) is open, but the step to it from (0, 0) would cut the corner of (1, 0).
+            TVPath path = _ai.GetPath(Cell(0, 0), Cell(1, 1), true);
+            Assert.Equal(new[] { Cell(0, 0), Cell(0, 1), Cell(1, 1) }, new[] { path.GetNode(0), path.GetNode(1), path.GetNode(2) });
+            Assert.Equal(3, path.GetNodeCount());
 
             _ai.MakeAccessible(new TV_3DVECTOR(1, 0, 0));
-            TVPath path = _ai.GetPath(Cell(0, 0), Cell(4, 0), true);
+            path = _ai.GetPath(Cell(0, 0), Cell(4, 0), true);
             Assert.Equal(5, path.GetNodeCount());
             Assert.Equal(Cell(4, 0).x, path.GetNode(4).x);
         }

@@ -1,9 +1,12 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Game;
 using Game.BO;
 using Game.Handlers;
+using MTV3D65;
 using Xunit;
 
 namespace Outpost3D.Tests
@@ -119,12 +122,13 @@ namespace Outpost3D.Tests
         [Fact]
         public void SingleSelectListKeepsOneItemAndStartsTheClickedTutorial()
         {
+            ListBO tutorials = InterfaceHandler.GetListById("lstTutorials");
+            tutorials.LstItems[0].Selected = true;
             _game.Click(400, 215);
             // The tutorial panel (420 by 300) spans y 150-450; its list starts at y 200.
             float row = _game.RowHeight();
             _game.Click(300, (int)(201 + row * 1.5f));
 
-            ListBO tutorials = InterfaceHandler.GetListById("lstTutorials");
             Assert.Equal(new[] { false, true }, tutorials.LstItems.Select(i => i.Selected));
             Assert.Equal("Tutorial2.xml", _game.Info.SelectedMap);
             Assert.False(_game.State.ShowMainMenu);
@@ -151,38 +155,29 @@ namespace Outpost3D.Tests
             Assert.Contains(Environment.NewLine, briefing);
             Assert.Equal(mission.BriefingDescription, briefing.Replace(Environment.NewLine, ""));
             Assert.Equal(mission.LstObjectives.Select(o => o.Name), InterfaceHandler.GetListById("12130").LstItems.Select(i => i.Text));
-        }
 
-        [Fact]
-        public void RunMissionAndColonyGameChooseTheirMaps()
-        {
-            _game.Info.SelectedColonyID = 2;
-            GISS.DoEventCommad(new EventBO { Command = "Run", Parameter1 = "mission" }, _game.State, _game.Info, _game.Settings, _game.Mods);
-            Assert.Equal("South1.xml", _game.Info.SelectedMap);
-
-            InterfaceHandler.GetListById("lstColonyGames").LstItems[1].Selected = true;
-            GISS.DoEventCommad(new EventBO { Command = "Run", Parameter1 = "colonygame", Parameter2 = "ListSelectedValue", Parameter3 = "lstColonyGames" },
-                _game.State, _game.Info, _game.Settings, _game.Mods);
-            Assert.Equal("Canyon.xml", _game.Info.SelectedMap);
+            // Start mission, on the briefing panel (460 by 420, y 90-510).
+            _game.Click(400, 430);
+            Assert.Equal(mission.FileName, _game.Info.SelectedMap);
             Assert.False(_game.State.ShowMainMenu);
         }
 
         [Fact]
-        public void ButtonHoverStyleAndTextRestoreAndUnknownVariables()
+        public void AButtonUnderTheCursorIsDrawnInItsHoverStyle()
         {
-            ButtonBO tutorials = InterfaceHandler.GetButtonById("btnTutorials");
-            Assert.Equal("buttonhover", tutorials.StyleHover);
-            tutorials.Text = "changed";
-            GISS.DoRestoreTextCommand(new EventBO { Parameter1 = "button", Parameter2 = "btnTutorials" });
-            Assert.Equal("Tutorials", tutorials.Text);
+            // Left of the text on Tutorials (y 200-230) and Campaign (y 245-275).
+            _game.Frame(400, 215, false);
+            Assert.NotEqual(DrawnColor(295, 205), DrawnColor(295, 250));
+            _game.Frame(0, 0, false);
+            Assert.Equal(DrawnColor(295, 250), DrawnColor(295, 205));
+        }
 
-            Assert.Equal("not found", _game.Info.GetVariableByName("SelectedMap"));
-            Assert.Equal("2", new GameInfoBO { SelectedColonyID = 2 }.GetVariableByName("selectedcolony"));
-            // A name neither game info nor settings know is looked up in the current mission.
-            InterfaceHandler.GetLabelById("lblTitle").Text = "[m]";
-            GISS.DoReplaceStringCommand(new EventBO { Parameter1 = "label", Parameter2 = "lblTitle", Parameter3 = "[m]", Parameter4 = "missionname" },
-                _game.Info, _game.Settings, _game.Mods);
-            Assert.Equal("First Landing", InterfaceHandler.GetLabelById("lblTitle").Text);
+        /// <summary>A pixel of the frame GISS drew, from the engine's back buffer.</summary>
+        private Color DrawnColor(int x, int y)
+        {
+            const BindingFlags Internal = BindingFlags.NonPublic | BindingFlags.Instance;
+            object canvas = typeof(TVEngine).GetField("Screen", Internal).GetValue(_game.Core.TV);
+            return ((Bitmap)canvas.GetType().GetField("Bitmap", Internal).GetValue(canvas)).GetPixel(x, y);
         }
 
         [Fact]

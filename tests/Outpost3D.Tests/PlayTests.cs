@@ -214,14 +214,20 @@ namespace Outpost3D.Tests
         }
 
         [Fact]
-        public void RunMainMenuReturnsToTheMenuWithCameraResetAndNoFog()
+        public void MenuThenMainMenuReturnsToTheMenuWithCameraResetAndNoFog()
         {
-            LoadMap("Tutorial1.xml");
-            GISS.DoEventCommad(new EventBO { Command = "Run", Parameter1 = "mainmenu" }, Field<GameStateBO>("_gameState"),
-                Field<GameInfoBO>("_gameInfo"), Field<GameSettingsBO>("_gameSettings"), Field<ModHandler>("_modHandler"));
+            // Tutorials, then the first tutorial in its list (see InterfaceTests).
+            _data.Click(400, 215);
+            _data.Click(300, (int)(201 + _data.RowHeight() * 0.5f));
+            Call("LoadMap");
+            Assert.True(Field<MapHandler>("_mapHandler").IsMapLoaded);
+            _data.Click(730, 20);
+            _data.Click(400, 320);
             Call("UpdateMainMenu");
 
-            Assert.True(Field<GameStateBO>("_gameState").ShowMainMenu);
+            Assert.True(_data.State.ShowMainMenu);
+            Assert.DoesNotContain(InterfaceHandler.GetGroupById("ingame"), i => i.Visible);
+            Assert.True(_data.Visible("1"));
             Assert.Equal(new TV_3DVECTOR(0, 0, 0), Field<CameraHandler>("_cameraHandler").Camera.GetPosition());
             Assert.False(Field<AtmosphereHandler>("_atmosphereHandler").Atmosphere.Fog_IsEnabled());
         }

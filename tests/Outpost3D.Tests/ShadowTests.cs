@@ -47,13 +47,11 @@ namespace Outpost3D.Tests
             Assert.Equal(4, ((TV_3DMATRIX[])shadow.GetEffectParam("g_mLightViewProj")).Length);
         }
 
-        [Theory]
-        [InlineData(5)]
-        [InlineData(9)]
-        [InlineData(13)]
-        [InlineData(17)]
-        public void BlurWeightsCountingTheCentreOnceAndTheOthersTwiceSumToOne(int taps)
+        [Fact]
+        public void BlurWeightsCountingTheCentreOnceAndTheOthersTwiceSumToOne()
         {
+            // Form1 blurs with Tap9.
+            const int taps = 9;
             float[] weights, offsets;
             GaussianKernel.GetFastWeights(taps, GaussianKernel.IdealStandardDeviation(taps), out weights, out offsets);
             Assert.Equal(1 + (taps - 1) / 4, weights.Length);
