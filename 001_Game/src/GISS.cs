@@ -64,11 +64,10 @@ namespace Game
         {
             // get the width and height of the component
             float componentWidth = interfaceComponent.Width;
-            // This -1 substitute uses the full screen width for tiling. The rectangle itself comes
-            // from CalcuateComponentEndPosition, which treats -1 differently for top-level
-            // components.
+            // A width of -1 is the width CalcuateComponentEndPosition gives the rectangle: the
+            // screen less both margins for a top-level component, the screen width for a child.
             if (componentWidth == -1)
-                componentWidth = screenSize.x;
+                componentWidth = (interfaceComponent.ParentPanelID == "0" || interfaceComponent.ParentPanelID == "") ? screenSize.x - interfaceComponent.RightMargin - interfaceComponent.LeftMargin : screenSize.x;
             
             // Calculate the Vectors for the component borders
             CalcuateComponent2DVectors(screenSize, interfaceComponent, Interface);
@@ -329,10 +328,9 @@ namespace Game
                 else
                 {
                     TV_2DVECTOR vecPanelEnd = CalcuateComponentEndPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
-                    // For a child with height -1, the parent's absolute end y minus BottomMargin
-                    // is used as the height. For example, a parent ending at y 600 with
-                    // BottomMargin 10 adds 590 to this component's start y.
-                    componentHeight = vecPanelEnd.y - interfaceComponent.BottomMargin;
+                    // A child with height -1 reaches down to the parent's end less BottomMargin.
+                    // For example, a parent ending at y 600 with BottomMargin 10 ends it at 590.
+                    componentHeight = vecPanelEnd.y - interfaceComponent.BottomMargin - CalcuateComponentStartPosition(screenSize, interfaceComponent, Interface).y;
                 }
             }
 
@@ -465,9 +463,10 @@ namespace Game
                 {
                     // Wrapping rewrites textBox.Text itself with line breaks inserted, and the
                     // flag stops it from running again each frame. DoReplaceStringCommand clears
-                    // the flag so that changed text gets wrapped again. A Width of -1 is passed
-                    // through as maxWidth, which puts every word after the first on its own line.
-                    textBox.Text = GISS.WordWrapText(core.ScreenText, textBox.Text, _useStyle.Font.ID, textBox.Width);
+                    // the flag so that changed text gets wrapped again. A Width of -1 wraps at the
+                    // width the box is drawn with.
+                    float wrapWidth = textBox.Width == -1 ? CalcuateComponentEndPosition(screenSize, textBox, Interface).x - CalcuateComponentStartPosition(screenSize, textBox, Interface).x : textBox.Width;
+                    textBox.Text = GISS.WordWrapText(core.ScreenText, textBox.Text, _useStyle.Font.ID, wrapWidth);
                     textBox.TextIsWraped = true;
                 }
                 core.ScreenText.NormalFont_DrawText(textBox.Text, _vecStart.x + textBox.LeftPadding, _vecStart.y + textBox.TopPadding,
@@ -779,11 +778,10 @@ namespace Game
         private static void CheckListItemEvents(Core core, TV_2DVECTOR screenSize, InputHandler inputHandler, GameStateBO gameStateBo, GameInfoBO gameInfo,
             GameSettingsBO gameSettings, InterfaceBO Interface, ListBO list, ModHandler modHandler)
         {
+            // The rows are measured in the list's own font, as DrawList2D draws them.
+            _useStyle = InterfaceHandler.GetStyleByName(list.Style);
             // Get the height of the text inside the list, this will be used to draw the lines to indicate where items start and end.
             float textHeight = GetTextHeight(core, "abc", _useStyle.Font.ID);
-            // textHeight comes from whatever style _useStyle holds from the last draw or check
-            // call, because no style is looked up here. The hit rows match the drawn rows only
-            // when that font's "abc" height matches.
             for (int i = 0; i < list.LstItems.Count; i++)
             {
 
@@ -1185,10 +1183,10 @@ namespace Game
                     InterfaceHandler.GetButtonById(eventt.Parameter2).Text.Replace(eventt.Parameter3, replacement);
                     break;
                 case "textbox":
+                    // The line breaks of an earlier wrap are taken out, and the flag is cleared so
+                    // the next draw wraps the replaced text afresh.
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text =
-                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text.Replace(eventt.Parameter3, replacement);
-                    // The flag is cleared so the next draw re-wraps the replaced text. Line breaks
-                    // inserted by an earlier wrap stay in Text.
+                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text.Replace(System.Environment.NewLine, "").Replace(eventt.Parameter3, replacement);
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).TextIsWraped = false;
                     break;
             }
@@ -1199,14 +1197,18 @@ namespace Game
             switch (eventt.Parameter1)
             {
                 case "label":
-                    // Restore covers only labels and buttons. A text box keeps any replaced or
-                    // wrapped text.
                     InterfaceHandler.GetLabelById(eventt.Parameter2).Text =
                     InterfaceHandler.GetLabelById(eventt.Parameter2).OriginalText;
                     break;
                 case "button":
                     InterfaceHandler.GetButtonById(eventt.Parameter2).Text =
                     InterfaceHandler.GetButtonById(eventt.Parameter2).OriginalText;
+                    break;
+                case "textbox":
+                    // The loaded text is unwrapped, so the next draw wraps it again.
+                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text =
+                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).OriginalText;
+                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).TextIsWraped = false;
                     break;
             }
         }

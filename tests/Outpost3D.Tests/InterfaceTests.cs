@@ -156,6 +156,13 @@ namespace Outpost3D.Tests
             Assert.Equal(mission.BriefingDescription, briefing.Replace(Environment.NewLine, ""));
             Assert.Equal(mission.LstObjectives.Select(o => o.Name), InterfaceHandler.GetListById("12130").LstItems.Select(i => i.Text));
 
+            // Back, the North Colony and Briefing again: its own briefing, not the one shown before.
+            _game.Click(400, 480);
+            _game.Click(300, 205);
+            _game.Click(400, 335);
+            mission = _game.Mods.CampaignHandler.GetCampaignByColony(1).GetMissionByNr(1);
+            Assert.Equal(mission.BriefingDescription, InterfaceHandler.GetTextBoxById("txtBriefing").Text.Replace(Environment.NewLine, ""));
+
             // Start mission, on the briefing panel (460 by 420, y 90-510).
             _game.Click(400, 430);
             Assert.Equal(mission.FileName, _game.Info.SelectedMap);
@@ -181,7 +188,7 @@ namespace Outpost3D.Tests
         }
 
         [Fact]
-        public void LayoutFallbacksFullWidthAndItemEventsFromTheirOwnItem()
+        public void LayoutFallbacksFullSizesListRowsAndItemEventsFromTheirOwnItem()
         {
             string folder = Path.Combine(_game.Path, "GIS", "Ingame Menu");
             File.WriteAllText(Path.Combine(folder, "Test.gis"),
@@ -192,7 +199,11 @@ namespace Outpost3D.Tests
     <events><onclick command=""Show"" parameter1=""interface"" parameter2=""92"" /></events></button>
   <list id=""lstTest"" style=""list""><alignment horizontal=""left"" vertical=""top"" /><margin top=""300"" bottom=""0"" left=""600"" right=""0"" /><size width=""150"" height=""60"" />
     <items><item text=""one"" /><item text=""two""><events><onclick command=""Show"" parameter1=""interface"" parameter2=""93"" /></events></item></items></list>
-</script><script id=""91"" name=""A"" visible=""false"" /><script id=""92"" name=""B"" visible=""false"" /><script id=""93"" name=""C"" visible=""false"" /></GIS>");
+  <panel id=""pnlTest"" style=""panel""><alignment horizontal=""left"" vertical=""top"" /><margin top=""400"" bottom=""0"" left=""100"" right=""0"" /><size width=""200"" height=""100"" /></panel>
+  <button id=""btnFill"" style=""button"" parentpanelid=""pnlTest""><alignment horizontal=""left"" vertical=""top"" /><margin top=""10"" bottom=""10"" left=""10"" right=""0"" /><size width=""100"" />
+    <events><onclick command=""Show"" parameter1=""interface"" parameter2=""94"" /></events></button>
+  <textbox id=""txtWide"" style=""title"" hoverstyle=""title""><alignment horizontal=""left"" vertical=""top"" /><margin top=""100"" bottom=""0"" left=""100"" right=""100"" /><size height=""20"" /><text text=""one two three"" /></textbox>
+</script><script id=""91"" name=""A"" visible=""false"" /><script id=""92"" name=""B"" visible=""false"" /><script id=""93"" name=""C"" visible=""false"" /><script id=""94"" name=""D"" visible=""false"" /></GIS>");
             InterfaceHandler.LstInterfaces.Clear();
             InterfaceHandler.LoadAllInterfaces(_game.Path);
             InterfaceHandler.GetInterfaceById("1").Visible = false;
@@ -205,6 +216,15 @@ namespace Outpost3D.Tests
             _game.Click(775, 570);
             Assert.True(_game.Visible("92"));
 
+            // Height -1 in a panel (y 400-500): down to the panel's end less the bottom margin.
+            _game.Click(150, 520);
+            Assert.False(_game.Visible("94"));
+            _game.Click(150, 480);
+            Assert.True(_game.Visible("94"));
+            // Width -1: the box is as wide as the line, which stays unwrapped.
+            Assert.Equal("one two three", InterfaceHandler.GetTextBoxById("txtWide").Text);
+
+            // Rows in the list's own font, though the last text drawn (txtWide) was in the title's.
             float row = _game.RowHeight();
             _game.Click(650, (int)(300 + row * 0.5f));
             Assert.False(_game.Visible("93"));

@@ -177,12 +177,11 @@ namespace Game.BO
             tw.WriteLine("syntax can stop the game from running correct.-->");
             tw.WriteLine("<Settings>");
             tw.WriteLine("\t<Core>");
-            // Values are concatenated into the markup without escaping, so a string holding
-            // characters such as < or & would leave a file that XmlDocument.Load cannot parse.
-            tw.WriteLine("\t\t<AngleSystem>" + _angelSystem + "</AngleSystem>");
-            tw.WriteLine("\t\t<WatermarkPosition>" + _watermarkPosition + "</WatermarkPosition>");
+            // String values are escaped, so characters such as < or & read back unchanged.
+            tw.WriteLine("\t\t<AngleSystem>" + System.Security.SecurityElement.Escape(_angelSystem) + "</AngleSystem>");
+            tw.WriteLine("\t\t<WatermarkPosition>" + System.Security.SecurityElement.Escape(_watermarkPosition) + "</WatermarkPosition>");
             tw.WriteLine("\t\t<!-- Solid or Line-->");
-            tw.WriteLine("\t\t<RenderMode>" + _renderMode + "</RenderMode>");
+            tw.WriteLine("\t\t<RenderMode>" + System.Security.SecurityElement.Escape(_renderMode) + "</RenderMode>");
             tw.WriteLine("\t\t<!-- minimum 1250 -->");
             tw.WriteLine("\t\t<LODSwitchDistace>" + _lodSwitchDistace + "</LODSwitchDistace>");
             tw.WriteLine("\t</Core>");
@@ -204,7 +203,7 @@ namespace Game.BO
             tw.WriteLine("\t\t<ShowCompletedObjectives>" + _showCompletedObjectives + "</ShowCompletedObjectives>");
             tw.WriteLine("\t</User>");
             tw.WriteLine("\t<Mod>");
-            tw.WriteLine("\t\t<StartUpModFile>" + _startUpModFile + "</StartUpModFile>");
+            tw.WriteLine("\t\t<StartUpModFile>" + System.Security.SecurityElement.Escape(_startUpModFile) + "</StartUpModFile>");
             tw.WriteLine("\t</Mod>");
             tw.WriteLine("</Settings>");
             // Close is never reached if a WriteLine throws, leaving the file handle open and the

@@ -131,8 +131,9 @@ namespace Game.Handlers
         public void SelectUnit(TVMesh selected)
         {
             // The mesh tag holds the unit id as decimal text; int.Parse throws FormatException if
-            // it is not.
-            _selectedUnitsList.Add(int.Parse(selected.GetTag()));
+            // it is not. A unit already selected is not added twice.
+            if (!_selectedUnitsList.Contains(int.Parse(selected.GetTag())))
+                _selectedUnitsList.Add(int.Parse(selected.GetTag()));
             selected.ShowBoundingBox(true, BO.ColorCollection.White);
         }
 
