@@ -80,9 +80,9 @@ namespace ShadowGen
             get { return LightDir; }
             set {
 
-                LightDir = value;
-                // The shaders get the negated direction. The stored LightDir is not renormalised
-                // here, unlike in CreatePSSM.
+                // Stored as a unit vector, as in CreatePSSM, since EnclosePoints builds its basis
+                // from it. The shaders get the negated direction.
+                LightDir = MathHelpers.Vec3Normalize(value);
                 Shadow.SetEffectParamVector3("g_vLightDirection", -1 * LightDir);
                 ShadowMiniMesh.SetEffectParamVector3("g_vLightDirection", -1 * LightDir);
                 ShadowActor.SetEffectParamVector3("g_vLightDirection", -1 * LightDir);
@@ -123,13 +123,22 @@ namespace ShadowGen
         float fBlurAmount;
 
         /// <summary>
-        /// Changing this after CreatePSSM does not create BlurXRen or BlurYRen or rebind the
-        /// sampled texture. Update uses this flag to decide whether to blur.
+        /// Update uses this flag to decide whether to blur. Turned on after CreatePSSM ran without
+        /// blur, it makes the blur (5 taps, CreatePSSM's default) and, through ChangeShadowRes, its
+        /// surfaces, and the receivers then sample the blurred map.
         /// </summary>
         public bool BlurShadows
         {
             get { return bBlurShadows; }
-            set { bBlurShadows = value; }
+            set
+            {
+                bBlurShadows = value;
+                if (value && Blur == null && Depth != null)
+                {
+                    Blur = new BlurEffect(5);
+                    ChangeShadowRes(nShadowMapSize);
+                }
+            }
         }
         TV_3DVECTOR vShadowColor = new TV_3DVECTOR(1, 1, 1);
         public TV_3DVECTOR ShadowColor
@@ -3157,10 +3166,9 @@ technique shadowed
             Depth.Destroy();
             Depth = null;
             Depth = ShadowGenTV.Scene.CreateRenderSurface(ShadowRes, ShadowRes, true, CONST_TV_RENDERSURFACEFORMAT.TV_A16B16G16R16F);
-            // BlurXRen and BlurYRen are destroyed unconditionally, so this expects them to exist,
-            // which holds only if blur was enabled at creation.
-            BlurXRen.Destroy();
-            BlurYRen.Destroy();
+            // BlurXRen and BlurYRen exist only if blur was enabled at creation.
+            BlurXRen?.Destroy();
+            BlurYRen?.Destroy();
             BlurXRen = null;
             BlurYRen = null;
             BlurXRen = ShadowGenTV.Scene.CreateRenderSurface(ShadowRes, ShadowRes, true, CONST_TV_RENDERSURFACEFORMAT.TV_A16B16G16R16F);

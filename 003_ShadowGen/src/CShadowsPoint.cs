@@ -147,7 +147,7 @@ namespace ShadowGen
         "                shadow += Deep > shadowMap;\r\n" +
         "        \t}\r\n" +
         "        \t\r\n" +
-        "        \tshadow /= 5.0f;\r\n" +
+        "        \tshadow /= 4.0f;\r\n" +
         "\r\n" +
         "        \treturn 1.0f - (shadow * 0.8f);\r\n" +
         "        }\r\n" +

@@ -44,7 +44,14 @@ namespace Outpost3D.Tests
             Assert.True(splits[0] > tv.GetCamera().GetNearPlane());
             Assert.Equal(3.0f, shadow.GetEffectParam("g_fCurrentSplit"));
             Assert.Null(shadow.GetEffectParam("g_nCurrentSplit"));
-            Assert.Equal(4, ((TV_3DMATRIX[])shadow.GetEffectParam("g_mLightViewProj")).Length);
+            TV_3DMATRIX[] fitted = (TV_3DMATRIX[])shadow.GetEffectParam("g_mLightViewProj");
+            Assert.Equal(4, fitted.Length);
+
+            // The same direction at twice the length, set later: the next rebuild fits the same light box.
+            shadows.Light_Dir0Direction = new TV_3DVECTOR(1.6f, -2.0f, 1.0f);
+            for (int frame = 0; frame < 8; frame++)
+                shadows.Update();
+            Assert.Equal(fitted, (TV_3DMATRIX[])shadow.GetEffectParam("g_mLightViewProj"));
         }
 
         [Fact]
