@@ -3166,6 +3166,8 @@ technique shadowed
             Depth.Destroy();
             Depth = null;
             Depth = ShadowGenTV.Scene.CreateRenderSurface(ShadowRes, ShadowRes, true, CONST_TV_RENDERSURFACEFORMAT.TV_A16B16G16R16F);
+            // Cleared with black, as CreatePSSM clears it.
+            Depth.SetBackgroundColor(ShadowGenTV.Globals.RGBA(0, 0, 0, 1));
             // BlurXRen and BlurYRen exist only if blur was enabled at creation.
             BlurXRen?.Destroy();
             BlurYRen?.Destroy();
