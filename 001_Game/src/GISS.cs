@@ -64,13 +64,12 @@ namespace Game
         {
             // get the width and height of the component
             float componentWidth = interfaceComponent.Width;
-            // A width of -1 is the width CalcuateComponentEndPosition gives the rectangle: the
-            // screen less both margins for a top-level component, the screen width for a child.
-            if (componentWidth == -1)
-                componentWidth = (interfaceComponent.ParentPanelID == "0" || interfaceComponent.ParentPanelID == "") ? screenSize.x - interfaceComponent.RightMargin - interfaceComponent.LeftMargin : screenSize.x;
             
             // Calculate the Vectors for the component borders
             CalcuateComponent2DVectors(screenSize, interfaceComponent, Interface);
+            // A width of -1 is the width the rectangle was given.
+            if (componentWidth == -1)
+                componentWidth = _vecEnd.x - _vecStart.x;
             // Choose the correct style for this component
             ChooseComponentStyle(interfaceComponent, inputHandler);
                 

@@ -132,8 +132,9 @@ namespace Game.Handlers
         {
             // The mesh tag holds the unit id as decimal text; int.Parse throws FormatException if
             // it is not. A unit already selected is not added twice.
-            if (!_selectedUnitsList.Contains(int.Parse(selected.GetTag())))
-                _selectedUnitsList.Add(int.Parse(selected.GetTag()));
+            int id = int.Parse(selected.GetTag());
+            if (!_selectedUnitsList.Contains(id))
+                _selectedUnitsList.Add(id);
             selected.ShowBoundingBox(true, BO.ColorCollection.White);
         }
 
