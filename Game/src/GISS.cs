@@ -48,7 +48,7 @@ namespace Game
                 // A component is drawn only when both it and its parent panel are visible. Later
                 // components in LstComponents are drawn over earlier ones, so a panel must come
                 // before its children.
-                if (interfaceComponent.Visible && Interface.GetComponentPartentVisibility(interfaceComponent.ParentPanelID))
+                if (interfaceComponent.Visible && Interface.GetComponentParentVisibility(interfaceComponent.ParentPanelID))
                 {
                     DrawComponent2D(core, inputHandler, textureHandler, screenSize, Interface, interfaceComponent);
                 }
@@ -66,7 +66,7 @@ namespace Game
             float componentWidth = interfaceComponent.Width;
             
             // Calculate the Vectors for the component borders
-            CalcuateComponent2DVectors(screenSize, interfaceComponent, Interface);
+            CalculateComponent2DVectors(screenSize, interfaceComponent, Interface);
             // A width of -1 is the width the rectangle was given.
             if (componentWidth == -1)
                 componentWidth = _vecEnd.x - _vecStart.x;
@@ -163,11 +163,11 @@ namespace Game
             // Get the height of the text inside the list, this will be used to draw the lines to indicate where items start and end.
             float textHeight = GetTextHeight(core, "abc", _useStyle.Font.ID);
             // Calculate the position where we have to draw the text.
-            CalcuateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, "abc", _useStyle.Font.ID),
+            CalculateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, "abc", _useStyle.Font.ID),
                 GetTextHeight(core, "abc", _useStyle.Font.ID));
             // The text-vector call only resets _vecStart. _vecEnd is recomputed so the highlight
             // reaches the list's right edge.
-            _vecEnd = CalcuateComponentEndPosition(screenSize, list, Interface);
+            _vecEnd = CalculateComponentEndPosition(screenSize, list, Interface);
             for (int i = 0; i < list.LstItems.Count; i++)
             {
                 if (((ListItemBO)list.LstItems[i]).Selected)
@@ -192,12 +192,12 @@ namespace Game
             {
                 // The radio mark is drawn 13 by 12 px at the component's start. The text is then
                 // shifted 20 px right to clear it.
-                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(radioButton.ChekcedTextureName),
+                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(radioButton.CheckedTextureName),
                     _vecStart.x, _vecStart.y, _vecStart.x + 13, _vecStart.y + 12);
             }
             else
             {
-                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(radioButton.UnchekcedTextureName), 
+                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(radioButton.UncheckedTextureName), 
                     _vecStart.x, _vecStart.y, _vecStart.x + 13, _vecStart.y + 12);
             }
         }
@@ -208,12 +208,12 @@ namespace Game
             {
                 // The check mark is drawn 13 by 13 px at the component's start, and the label text
                 // starts 20 px to its right.
-                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(checkBox.ChekcedTextureName),
+                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(checkBox.CheckedTextureName),
                     _vecStart.x, _vecStart.y, _vecStart.x + 13, _vecStart.y + 13);
             }
             else
             {
-                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(checkBox.UnchekcedTextureName),
+                core.ScreenTv.Draw_Texture(textureHandler.LstTextureCollectionInterface[0].GetTextureByName(checkBox.UncheckedTextureName),
                     _vecStart.x, _vecStart.y, _vecStart.x + 13, _vecStart.y + 13);
             }
         }
@@ -242,15 +242,15 @@ namespace Game
         }
         
         // Calculates the Vectors for the component borders
-        private static void CalcuateComponent2DVectors(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
+        private static void CalculateComponent2DVectors(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
         {
             // Calculate start position          
-            _vecStart = CalcuateComponentStartPosition(screenSize, interfaceComponent, Interface);
+            _vecStart = CalculateComponentStartPosition(screenSize, interfaceComponent, Interface);
             // Calculate end position
-            _vecEnd = CalcuateComponentEndPosition(screenSize, interfaceComponent, Interface);
+            _vecEnd = CalculateComponentEndPosition(screenSize, interfaceComponent, Interface);
         }
 
-        private static TV_2DVECTOR CalcuateComponentStartPosition(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
+        private static TV_2DVECTOR CalculateComponentStartPosition(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
         {
             TV_2DVECTOR vecStart = new TV_2DVECTOR();
             TV_2DVECTOR vecPanelStart;
@@ -265,8 +265,8 @@ namespace Game
             }
             else
             {
-                vecPanelStart = CalcuateComponentStartPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
-                vecPanelEnd = CalcuateComponentEndPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
+                vecPanelStart = CalculateComponentStartPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
+                vecPanelEnd = CalculateComponentEndPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
             }
 
             // Calculate start position
@@ -308,7 +308,7 @@ namespace Game
         /// Width -1 means the screen width minus both margins for a top-level component. For a
         /// child it means the full screen width, not the parent's width.
         /// </summary>
-        private static TV_2DVECTOR CalcuateComponentEndPosition(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
+        private static TV_2DVECTOR CalculateComponentEndPosition(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
         {
             // Calculate start position
             float componentWidth = interfaceComponent.Width;
@@ -326,17 +326,17 @@ namespace Game
                     componentHeight = screenSize.y - interfaceComponent.TopMargin - interfaceComponent.BottomMargin;
                 else
                 {
-                    TV_2DVECTOR vecPanelEnd = CalcuateComponentEndPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
+                    TV_2DVECTOR vecPanelEnd = CalculateComponentEndPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
                     // A child with height -1 reaches down to the parent's end less BottomMargin.
                     // For example, a parent ending at y 600 with BottomMargin 10 ends it at 590.
-                    componentHeight = vecPanelEnd.y - interfaceComponent.BottomMargin - CalcuateComponentStartPosition(screenSize, interfaceComponent, Interface).y;
+                    componentHeight = vecPanelEnd.y - interfaceComponent.BottomMargin - CalculateComponentStartPosition(screenSize, interfaceComponent, Interface).y;
                 }
             }
 
             // The start position is computed twice here, and each call walks the whole parent
             // chain again.
-            return new TV_2DVECTOR(CalcuateComponentStartPosition(screenSize, interfaceComponent, Interface).x + componentWidth,
-                CalcuateComponentStartPosition(screenSize, interfaceComponent, Interface).y + componentHeight);
+            return new TV_2DVECTOR(CalculateComponentStartPosition(screenSize, interfaceComponent, Interface).x + componentWidth,
+                CalculateComponentStartPosition(screenSize, interfaceComponent, Interface).y + componentHeight);
         }
 
         public static void DrawText(Core core, TV_2DVECTOR screenSize)
@@ -391,14 +391,14 @@ namespace Game
 
         private static void DrawButtonText(Core core, TV_2DVECTOR screenSize, InterfaceBO Interface, ButtonBO button)
         {
-            if (button.Visible && Interface.GetComponentPartentVisibility(button.ParentPanelID))
+            if (button.Visible && Interface.GetComponentParentVisibility(button.ParentPanelID))
             {
                 // Button text always uses the normal Style, so the hover style changes only the
                 // background and border.
                 _useStyle = InterfaceHandler.GetStyleByName(button.Style);
                 // Draw the text
                 TV_COLOR textColor = _useStyle.TextColor;
-                CalcuateComponentTextVectors(screenSize, button, Interface, _useStyle.TextAlignment, GetTextWidth(core, button.Text, _useStyle.Font.ID),
+                CalculateComponentTextVectors(screenSize, button, Interface, _useStyle.TextAlignment, GetTextWidth(core, button.Text, _useStyle.Font.ID),
                     GetTextHeight(core, button.Text, _useStyle.Font.ID));
                 core.ScreenText.NormalFont_DrawText(button.Text, _vecStart.x, _vecStart.y,
                     core.Globals.RGBA(textColor.r, textColor.g, textColor.b, textColor.a), _useStyle.Font.ID);
@@ -407,12 +407,12 @@ namespace Game
 
         private static void DrawRadioButtonText(Core core, TV_2DVECTOR screenSize, InterfaceBO Interface, RadioButtonBO radioButton)
         {
-            if (radioButton.Visible && Interface.GetComponentPartentVisibility(radioButton.ParentPanelID))
+            if (radioButton.Visible && Interface.GetComponentParentVisibility(radioButton.ParentPanelID))
             {
                 _useStyle = InterfaceHandler.GetStyleByName(radioButton.Style);
                 // Draw the text
                 TV_COLOR textColor = _useStyle.TextColor;
-                CalcuateComponentTextVectors(screenSize, radioButton, Interface, _useStyle.TextAlignment, GetTextWidth(core, radioButton.Text, _useStyle.Font.ID),
+                CalculateComponentTextVectors(screenSize, radioButton, Interface, _useStyle.TextAlignment, GetTextWidth(core, radioButton.Text, _useStyle.Font.ID),
                     GetTextHeight(core, radioButton.Text, _useStyle.Font.ID));
                 core.ScreenText.NormalFont_DrawText(radioButton.Text, _vecStart.x + 20, _vecStart.y,
                     core.Globals.RGBA(textColor.r, textColor.g, textColor.b, textColor.a), _useStyle.Font.ID);
@@ -421,12 +421,12 @@ namespace Game
 
         private static void DrawCheckboxText(Core core, TV_2DVECTOR screenSize, InterfaceBO Interface, CheckboxBO checkBox)
         {
-            if (checkBox.Visible && Interface.GetComponentPartentVisibility(checkBox.ParentPanelID))
+            if (checkBox.Visible && Interface.GetComponentParentVisibility(checkBox.ParentPanelID))
             {
                 _useStyle = InterfaceHandler.GetStyleByName(checkBox.Style);
                 // Draw the text
                 TV_COLOR textColor = _useStyle.TextColor;
-                CalcuateComponentTextVectors(screenSize, checkBox, Interface, _useStyle.TextAlignment, GetTextWidth(core, checkBox.Text, _useStyle.Font.ID),
+                CalculateComponentTextVectors(screenSize, checkBox, Interface, _useStyle.TextAlignment, GetTextWidth(core, checkBox.Text, _useStyle.Font.ID),
                     GetTextHeight(core, checkBox.Text, _useStyle.Font.ID));
                 core.ScreenText.NormalFont_DrawText(checkBox.Text, _vecStart.x + 20, _vecStart.y,
                     core.Globals.RGBA(textColor.r, textColor.g, textColor.b, textColor.a), _useStyle.Font.ID);
@@ -435,12 +435,12 @@ namespace Game
 
         private static void DrawLabelText(Core core, TV_2DVECTOR screenSize, InterfaceBO Interface, LabelBO label)
         {
-            if (label.Visible && Interface.GetComponentPartentVisibility(label.ParentPanelID))
+            if (label.Visible && Interface.GetComponentParentVisibility(label.ParentPanelID))
             {
                 _useStyle = InterfaceHandler.GetStyleByName(label.Style);
                 // Draw the text
                 TV_COLOR textColor = _useStyle.TextColor;
-                CalcuateComponentTextVectors(screenSize, label, Interface, _useStyle.TextAlignment, GetTextWidth(core, label.Text, _useStyle.Font.ID),
+                CalculateComponentTextVectors(screenSize, label, Interface, _useStyle.TextAlignment, GetTextWidth(core, label.Text, _useStyle.Font.ID),
                     GetTextHeight(core, label.Text, _useStyle.Font.ID));
                 core.ScreenText.NormalFont_DrawText(label.Text, _vecStart.x, _vecStart.y,
                     core.Globals.RGBA(textColor.r, textColor.g, textColor.b, textColor.a), _useStyle.Font.ID);
@@ -448,25 +448,25 @@ namespace Game
         }
         private static void DrawTextBoxText(Core core, TV_2DVECTOR screenSize, InterfaceBO Interface, TextBoxBO textBox)
         {
-            if (textBox.Visible && Interface.GetComponentPartentVisibility(textBox.ParentPanelID))
+            if (textBox.Visible && Interface.GetComponentParentVisibility(textBox.ParentPanelID))
             {
                 _useStyle = InterfaceHandler.GetStyleByName(textBox.Style);
                 // Draw the text
                 TV_COLOR textColor = _useStyle.TextColor;
                 // The alignment offset is measured from the text before wrapping. On the frame
                 // that wraps, centring uses the single-line size.
-                CalcuateComponentTextVectors(screenSize, textBox, Interface, _useStyle.TextAlignment, GetTextWidth(core, textBox.Text, _useStyle.Font.ID),
+                CalculateComponentTextVectors(screenSize, textBox, Interface, _useStyle.TextAlignment, GetTextWidth(core, textBox.Text, _useStyle.Font.ID),
                     GetTextHeight(core, textBox.Text, _useStyle.Font.ID));
 
-                if (!textBox.TextIsWraped)
+                if (!textBox.TextIsWrapped)
                 {
                     // Wrapping rewrites textBox.Text itself with line breaks inserted, and the
                     // flag stops it from running again each frame. DoReplaceStringCommand clears
                     // the flag so that changed text gets wrapped again. A Width of -1 wraps at the
                     // width the box is drawn with.
-                    float wrapWidth = textBox.Width == -1 ? CalcuateComponentEndPosition(screenSize, textBox, Interface).x - CalcuateComponentStartPosition(screenSize, textBox, Interface).x : textBox.Width;
+                    float wrapWidth = textBox.Width == -1 ? CalculateComponentEndPosition(screenSize, textBox, Interface).x - CalculateComponentStartPosition(screenSize, textBox, Interface).x : textBox.Width;
                     textBox.Text = GISS.WordWrapText(core.ScreenText, textBox.Text, _useStyle.Font.ID, wrapWidth);
-                    textBox.TextIsWraped = true;
+                    textBox.TextIsWrapped = true;
                 }
                 core.ScreenText.NormalFont_DrawText(textBox.Text, _vecStart.x + textBox.LeftPadding, _vecStart.y + textBox.TopPadding,
                     core.Globals.RGBA(textColor.r, textColor.g, textColor.b, textColor.a), _useStyle.Font.ID);
@@ -475,7 +475,7 @@ namespace Game
 
         private static void DrawListText(Core core, TV_2DVECTOR screenSize, InterfaceBO Interface, ListBO list)
         {
-            if (list.Visible && Interface.GetComponentPartentVisibility(list.ParentPanelID))
+            if (list.Visible && Interface.GetComponentParentVisibility(list.ParentPanelID))
             {
                 _useStyle = InterfaceHandler.GetStyleByName(list.Style);
                 // Draw the text
@@ -484,7 +484,7 @@ namespace Game
                 // of an empty list.
                 if (list.LstItems.Count > 0)
                 {
-                    CalcuateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, ((ListItemBO)list.LstItems[0]).Text,
+                    CalculateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, ((ListItemBO)list.LstItems[0]).Text,
                         _useStyle.Font.ID),
                         GetTextHeight(core, ((ListItemBO)list.LstItems[0]).Text, _useStyle.Font.ID));
                     // Text rows use the height of the first item's text, while highlights and hit
@@ -520,7 +520,7 @@ namespace Game
             return height;
         }
 
-        private static void CalcuateComponentTextVectors(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface, 
+        private static void CalculateComponentTextVectors(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface, 
             string textAlignment, float textWidth, float textHeight)
         {
             // get the width and height of the component
@@ -549,12 +549,12 @@ namespace Game
                 vecTextOffset.y = 0;
             }
 
-            _vecStart = CalcuateComponentStartPosition(screenSize, interfaceComponent, Interface);
+            _vecStart = CalculateComponentStartPosition(screenSize, interfaceComponent, Interface);
             _vecStart.x = _vecStart.x + vecTextOffset.x;
             _vecStart.y = _vecStart.y + vecTextOffset.y;
         }
 
-        private static void CalcuateComponentListTextVectors(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface, string text)
+        private static void CalculateComponentListTextVectors(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface, string text)
         {
             // The text start is placed 5 px inside the parent, using its Position and Alignment
             // rather than the margin-based layout above.
@@ -626,7 +626,7 @@ namespace Game
             if (interfaceComponent is ButtonBO)
             {
                 ButtonBO button = (ButtonBO)interfaceComponent;
-                if (button.Visible && Interface.GetComponentPartentVisibility(button.ParentPanelID))
+                if (button.Visible && Interface.GetComponentParentVisibility(button.ParentPanelID))
                 {
                     CheckButtonEvents(screenSize, inputHandler, gameStateBo, gameInfo, gameSettings, Interface, button, modHandler);
                 }
@@ -634,7 +634,7 @@ namespace Game
             else if (interfaceComponent is RadioButtonBO)
             {
                 RadioButtonBO radioButton = (RadioButtonBO)interfaceComponent;
-                if (radioButton.Visible && Interface.GetComponentPartentVisibility(radioButton.ParentPanelID))
+                if (radioButton.Visible && Interface.GetComponentParentVisibility(radioButton.ParentPanelID))
                 {
                     CheckRadioButtonEvents(screenSize, inputHandler, gameStateBo, gameInfo, gameSettings, Interface, radioButton, modHandler);
                 }
@@ -642,7 +642,7 @@ namespace Game
             else if (interfaceComponent is CheckboxBO)
             {
                 CheckboxBO checkBox = (CheckboxBO)interfaceComponent;
-                if (checkBox.Visible && Interface.GetComponentPartentVisibility(checkBox.ParentPanelID))
+                if (checkBox.Visible && Interface.GetComponentParentVisibility(checkBox.ParentPanelID))
                 {
                     CheckCheckBoxEvents(screenSize, inputHandler, gameStateBo, gameInfo, gameSettings, Interface, 
                         checkBox, modHandler);
@@ -651,7 +651,7 @@ namespace Game
             else if (interfaceComponent is ListBO)
             {
                 ListBO list = (ListBO)interfaceComponent;
-                if (list.Visible && Interface.GetComponentPartentVisibility(list.ParentPanelID))
+                if (list.Visible && Interface.GetComponentParentVisibility(list.ParentPanelID))
                 {
                     CheckListEvents(core, screenSize, inputHandler, gameStateBo, gameInfo, gameSettings, Interface, list, modHandler);
                 }
@@ -664,8 +664,8 @@ namespace Game
             ButtonBO button, ModHandler modHandler)
         {
             // Calculate the Vectors for the screen borders
-            _vecStart = CalcuateComponentStartPosition(screenSize, button, Interface);
-            _vecEnd = CalcuateComponentEndPosition(screenSize, button, Interface);
+            _vecStart = CalculateComponentStartPosition(screenSize, button, Interface);
+            _vecEnd = CalculateComponentEndPosition(screenSize, button, Interface);
 
             _isOverButton = CheckIsOverButton(_vecStart.x, _vecStart.y, _vecEnd.x, _vecEnd.y, inputHandler.MX, inputHandler.MY);
 
@@ -678,7 +678,7 @@ namespace Game
                     // Do all the stuff that is connected to this event
                     for (int i = 0; i < button.LstEvents.Count; i++)
                     {
-                        DoEventCommad(button.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
+                        DoEventCommand(button.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
                     }
                     // B1Pressed is set only after all events have run. Every later component in
                     // this pass then ignores the same press. That includes components in an
@@ -694,8 +694,8 @@ namespace Game
             GameSettingsBO gameSettings, InterfaceBO Interface, RadioButtonBO radioButton, ModHandler modHandler)
         {
             // Calculate the Vectors for the screen borders
-            _vecStart = CalcuateComponentStartPosition(screenSize, radioButton, Interface);
-            _vecEnd = CalcuateComponentEndPosition(screenSize, radioButton, Interface);
+            _vecStart = CalculateComponentStartPosition(screenSize, radioButton, Interface);
+            _vecEnd = CalculateComponentEndPosition(screenSize, radioButton, Interface);
 
             _isOverButton = CheckIsOverButton(_vecStart.x, _vecStart.y, _vecEnd.x, _vecEnd.y, inputHandler.MX, inputHandler.MY);
 
@@ -708,7 +708,7 @@ namespace Game
                     // Do all the stuff that is connected to this event
                     for (int i = 0; i < radioButton.LstEvents.Count; i++)
                     {
-                        DoEventCommad(radioButton.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
+                        DoEventCommand(radioButton.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
                     }
                     inputHandler.B1Pressed = true;
                 }
@@ -720,8 +720,8 @@ namespace Game
             GameSettingsBO gameSettings, InterfaceBO Interface, CheckboxBO checkBox, ModHandler modHandler)
         {
             // Calculate the Vectors for the screen borders
-            _vecStart = CalcuateComponentStartPosition(screenSize, checkBox, Interface);
-            _vecEnd = CalcuateComponentEndPosition(screenSize, checkBox, Interface);
+            _vecStart = CalculateComponentStartPosition(screenSize, checkBox, Interface);
+            _vecEnd = CalculateComponentEndPosition(screenSize, checkBox, Interface);
 
             _isOverButton = CheckIsOverButton(_vecStart.x, _vecStart.y, _vecEnd.x, _vecEnd.y, inputHandler.MX, inputHandler.MY);
 
@@ -734,7 +734,7 @@ namespace Game
                     // Do all the stuff that is connected to this event
                     for (int i = 0; i < checkBox.LstEvents.Count; i++)
                     {
-                        DoEventCommad(checkBox.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
+                        DoEventCommand(checkBox.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
                     }
                     inputHandler.B1Pressed = true;
                 }
@@ -747,8 +747,8 @@ namespace Game
             InterfaceBO Interface, ListBO list, ModHandler modHandler)
         {
             // Calculate the Vectors for the screen borders
-            _vecStart = CalcuateComponentStartPosition(screenSize, list, Interface);
-            _vecEnd = CalcuateComponentEndPosition(screenSize, list, Interface);
+            _vecStart = CalculateComponentStartPosition(screenSize, list, Interface);
+            _vecEnd = CalculateComponentEndPosition(screenSize, list, Interface);
 
             _isOverButton = CheckIsOverButton(_vecStart.x, _vecStart.y, _vecEnd.x, _vecEnd.y, inputHandler.MX, inputHandler.MY);
 
@@ -766,7 +766,7 @@ namespace Game
                         // The list's own events run after CheckListItemEvents, so they already see
                         // the new selection. This is why a "Run" with ListSelectedValue placed on
                         // the list picks up the item just clicked.
-                        DoEventCommad(list.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
+                        DoEventCommand(list.LstEvents[i], gameStateBo, gameInfo, gameSettings, modHandler);
                     }
                     inputHandler.B1Pressed = true;
                 }
@@ -785,9 +785,9 @@ namespace Game
             {
 
                 // Calculate the position where we have to draw the text.
-                CalcuateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, "abc", _useStyle.Font.ID),
+                CalculateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, "abc", _useStyle.Font.ID),
                     GetTextHeight(core, "abc", _useStyle.Font.ID));
-                _vecEnd = CalcuateComponentEndPosition(screenSize, list, Interface);
+                _vecEnd = CalculateComponentEndPosition(screenSize, list, Interface);
 
                 // Each row's hit band is widened by 1 px above and below, because
                 // CheckIsOverButton excludes exact edges. For example, with start y 100,
@@ -804,7 +804,7 @@ namespace Game
                     {
                         // Item events run before the selection toggles below, so any command they
                         // run sees the item's previous Selected state.
-                        DoEventCommad(list.LstItems[i].LstEvents[j], gameStateBo, gameInfo, gameSettings, modHandler);
+                        DoEventCommand(list.LstItems[i].LstEvents[j], gameStateBo, gameInfo, gameSettings, modHandler);
                     }
                     
                     // In multi-select mode the clicked item simply toggles, and other items keep
@@ -849,7 +849,7 @@ namespace Game
         }
 
         // Does the actions belonging the the events fot the panel
-        public static void DoEventCommad(EventBO eventt, GameStateBO gameStateBo, GameInfoBO gameInfo, GameSettingsBO gameSettings, 
+        public static void DoEventCommand(EventBO eventt, GameStateBO gameStateBo, GameInfoBO gameInfo, GameSettingsBO gameSettings, 
             ModHandler modHandler)
         {
             // Matching is case-sensitive. A command not listed here is ignored without error.
@@ -1136,7 +1136,7 @@ namespace Game
                     InterfaceHandler.GetListById(eventt.Parameter2).LstItems.Clear();
                     break;
                 case "textbox":
-                    // Clearing leaves TextIsWraped unchanged, which does not matter for an empty
+                    // Clearing leaves TextIsWrapped unchanged, which does not matter for an empty
                     // string.
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text = "";
                     break;
@@ -1186,7 +1186,7 @@ namespace Game
                     // the next draw wraps the replaced text afresh.
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text =
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text.Replace(System.Environment.NewLine, "").Replace(eventt.Parameter3, replacement);
-                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).TextIsWraped = false;
+                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).TextIsWrapped = false;
                     break;
             }
         }
@@ -1207,7 +1207,7 @@ namespace Game
                     // The loaded text is unwrapped, so the next draw wraps it again.
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).Text =
                     InterfaceHandler.GetTextBoxById(eventt.Parameter2).OriginalText;
-                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).TextIsWraped = false;
+                    InterfaceHandler.GetTextBoxById(eventt.Parameter2).TextIsWrapped = false;
                     break;
             }
         }
@@ -1249,13 +1249,13 @@ namespace Game
                     // list for the new state to be stored.
                     if(eventt.Parameter3 == "GetValueFromCheckbox")
                     {
-                        gameSettings.PlayIntroAviAtStarup = InterfaceHandler.GetCheckBoxById(eventt.Parameter4).Selected;
+                        gameSettings.PlayIntroAviAtStartup = InterfaceHandler.GetCheckBoxById(eventt.Parameter4).Selected;
                     }
                     else
                     {
                         // A literal value must parse as a bool. Anything else throws instead of
                         // being ignored.
-                        gameSettings.PlayIntroAviAtStarup = Boolean.Parse(eventt.Parameter3);
+                        gameSettings.PlayIntroAviAtStartup = Boolean.Parse(eventt.Parameter3);
                     }
                     break;
                 case "computeroverlay":

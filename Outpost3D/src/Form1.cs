@@ -281,7 +281,7 @@ namespace Outpost3D
             {
                 // This runs once per return to the menu. The camera goes back to the origin with
                 // no rotation.
-                _atmosphereHandler.DisableFod();
+                _atmosphereHandler.DisableFog();
                 _cameraHandler.Camera.SetPosition(0, 0, 0);
                 _cameraHandler.Camera.SetRotation(0, 0, 0);
                 _resetMainMenu = false;
@@ -323,7 +323,7 @@ namespace Outpost3D
                 // The AI nodes and graph are built before structures and units are loaded, because
                 // both loaders take _aiHandler.
                 _aiHandler.PlaceNodes(_mapHandler.GetCurrentMap(), _landscapeHandler);
-                _aiHandler.GreateGraph(_mapHandler.GetCurrentMap(), _gamePath);
+                _aiHandler.CreateGraph(_mapHandler.GetCurrentMap(), _gamePath);
 
                 // Setting this makes the next return to the main menu reset fog and camera once.
                 _resetMainMenu = true;
@@ -416,14 +416,14 @@ namespace Outpost3D
                     TV_3DVECTOR newPositionPath = new TV_3DVECTOR { x = colVec.x + offsetVec.x,
                                                                     z= colVec.z + offsetVec.z };
 
-                    TV_3DVECTOR target = Game.General.Helper.NormilizePosition(newPositionPath, false, true);
+                    TV_3DVECTOR target = Game.General.Helper.NormalizePosition(newPositionPath, false, true);
                     // A unit whose shifted target is not accessible gets no new path and keeps the
                     // one it had.
                     if (_aiHandler.CheckIsAccessible(target))
                     {
                         if (_selectionHandler.SelectedUnitList.Count > 0)
                         {
-                            _aiHandler.MakeAccessible(Game.General.Helper.NormilizePosition(selectedUnit.Model.GetPosition(), true, false));
+                            _aiHandler.MakeAccessible(Game.General.Helper.NormalizePosition(selectedUnit.Model.GetPosition(), true, false));
                             // This holds only the most recently assigned path.
                             _tmpPath = _aiHandler.GetPath(selectedUnit.Model.GetPosition(), target, true);
                             _unitHandler.AssignPath(selectedUnit, _tmpPath);

@@ -27,7 +27,7 @@ namespace Outpost3D.Tests
             for (int i = 0; i < blocked.Length; i += 2)
                 _map.LstBlockedCells.Add(new TV_2DVECTOR(blocked[i], blocked[i + 1]));
             _ai.PlaceNodes(_map, _landscape);
-            _ai.GreateGraph(_map, "");
+            _ai.CreateGraph(_map, "");
         }
 
         private static TV_3DVECTOR Cell(float x, float y)

@@ -35,7 +35,7 @@ namespace Outpost3D.Tests
             GISS.Draw2D(_game.Core, _game.Input, _game.Textures, _game.Screen);
             GISS.DrawText(_game.Core, _game.Screen);
 
-            Assert.True(briefing.TextIsWraped);
+            Assert.True(briefing.TextIsWrapped);
             string[] lines = briefing.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
             Assert.True(lines.Length > 1);
             float width = 0, height = 0;

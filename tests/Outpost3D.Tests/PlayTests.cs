@@ -146,7 +146,7 @@ namespace Outpost3D.Tests
             Assert.NotNull(scout.Path);
             for (int i = 0; i < scout.Path.GetNodeCount(); i++)
             {
-                TV_3DVECTOR cell = Helper.NormilizePosition(scout.Path.GetNode(i), true, false);
+                TV_3DVECTOR cell = Helper.NormalizePosition(scout.Path.GetNode(i), true, false);
                 Assert.False(cell.x == 12 && cell.z >= 2 && cell.z <= 10);
             }
 

@@ -12,8 +12,8 @@ namespace Game.BO
 		private bool _selected;
 		private String _text;
 		private int _group;
-		private string _unchekcedTextureName;
-		private string _chekcedTextureName;
+		private string _uncheckedTextureName;
+		private string _checkedTextureName;
 
 		/// <summary>
 		/// Created empty per checkbox, so events can be added without a null check.
@@ -25,15 +25,15 @@ namespace Game.BO
 			get { return _group; }
 			set { _group = value; }
 		}
-		public string ChekcedTextureName
+		public string CheckedTextureName
 		{
-			get { return _chekcedTextureName; }
-			set { _chekcedTextureName = value; }
+			get { return _checkedTextureName; }
+			set { _checkedTextureName = value; }
 		}
-		public string UnchekcedTextureName
+		public string UncheckedTextureName
 		{
-			get { return _unchekcedTextureName; }
-			set { _unchekcedTextureName = value; }
+			get { return _uncheckedTextureName; }
+			set { _uncheckedTextureName = value; }
 		}
 
 		public string Text

@@ -13,10 +13,10 @@ namespace Game.BO
 
         private string _startUpPath;
         private TV_2DVECTOR _screenSize;
-        private string _angelSystem;
+        private string _angleSystem;
         private string _watermarkPosition;
         private string _renderMode;
-        private int _lodSwitchDistace;
+        private int _lodSwitchDistance;
         private bool _windowedMode;
         private int _antialiasing;
         private int _gameSpeed;
@@ -28,7 +28,7 @@ namespace Game.BO
         private bool _computerOverlay;
         private bool _unitShadows;
         private bool _structureShadows;
-        private bool _playIntroAviAtStarup;
+        private bool _playIntroAviAtStartup;
         private bool _showCompletedObjectives;
         private string _startUpModFile;
 
@@ -77,7 +77,7 @@ namespace Game.BO
                 case "structureshadows":
                     return _structureShadows.ToString();
                 case "playintroaviatstarup":
-                    return _playIntroAviAtStarup.ToString();
+                    return _playIntroAviAtStartup.ToString();
                 case "showcompletedobjectives":
                     return _showCompletedObjectives.ToString();
                 default:
@@ -114,14 +114,14 @@ namespace Game.BO
                     // Each query is absolute from the document root, so it ignores node; with i
                     // fixed at 0 every pass reads the first match, and a missing element makes
                     // Item return null and throws.
-                    _angelSystem = node.SelectNodes(xmlPath + "/AngleSystem").Item(i).InnerText;
+                    _angleSystem = node.SelectNodes(xmlPath + "/AngleSystem").Item(i).InnerText;
                     _watermarkPosition = node.SelectNodes(xmlPath + "/WatermarkPosition").Item(i).InnerText;
                     _renderMode = node.SelectNodes(xmlPath + "/RenderMode").Item(i).InnerText;
-                    _lodSwitchDistace = int.Parse(node.SelectNodes(xmlPath + "/LODSwitchDistace").Item(i).InnerText);
+                    _lodSwitchDistance = int.Parse(node.SelectNodes(xmlPath + "/LODSwitchDistace").Item(i).InnerText);
                     // Raise any stored distance below 1250 to 1250, so a hand-edited or zeroed
                     // value can never switch models to low detail too close to the camera; the
                     // setter below applies no such floor.
-                    if (_lodSwitchDistace < 1250) _lodSwitchDistace = 1250;
+                    if (_lodSwitchDistance < 1250) _lodSwitchDistance = 1250;
                 }
 
                 xmlPath = "/Settings/User";
@@ -140,7 +140,7 @@ namespace Game.BO
                     _computerOverlay = bool.Parse(node.SelectNodes(xmlPath + "/ComputerOverlay").Item(i).InnerText);
                     _unitShadows = bool.Parse(node.SelectNodes(xmlPath + "/UnitShadows").Item(i).InnerText);
                     _structureShadows = bool.Parse(node.SelectNodes(xmlPath + "/StructureShadows").Item(i).InnerText);
-                    _playIntroAviAtStarup = bool.Parse(node.SelectNodes(xmlPath + "/PlayIntroAviAtStarup").Item(i).InnerText);
+                    _playIntroAviAtStartup = bool.Parse(node.SelectNodes(xmlPath + "/PlayIntroAviAtStarup").Item(i).InnerText);
                     _showCompletedObjectives = bool.Parse(node.SelectNodes(xmlPath + "/ShowCompletedObjectives").Item(i).InnerText);
                 }
 
@@ -178,12 +178,12 @@ namespace Game.BO
             tw.WriteLine("<Settings>");
             tw.WriteLine("\t<Core>");
             // String values are escaped, so characters such as < or & read back unchanged.
-            tw.WriteLine("\t\t<AngleSystem>" + System.Security.SecurityElement.Escape(_angelSystem) + "</AngleSystem>");
+            tw.WriteLine("\t\t<AngleSystem>" + System.Security.SecurityElement.Escape(_angleSystem) + "</AngleSystem>");
             tw.WriteLine("\t\t<WatermarkPosition>" + System.Security.SecurityElement.Escape(_watermarkPosition) + "</WatermarkPosition>");
             tw.WriteLine("\t\t<!-- Solid or Line-->");
             tw.WriteLine("\t\t<RenderMode>" + System.Security.SecurityElement.Escape(_renderMode) + "</RenderMode>");
             tw.WriteLine("\t\t<!-- minimum 1250 -->");
-            tw.WriteLine("\t\t<LODSwitchDistace>" + _lodSwitchDistace + "</LODSwitchDistace>");
+            tw.WriteLine("\t\t<LODSwitchDistace>" + _lodSwitchDistance + "</LODSwitchDistace>");
             tw.WriteLine("\t</Core>");
             tw.WriteLine("\t<User>");
             // bool concatenation yields "True" or "False", which bool.Parse accepts on the next
@@ -199,7 +199,7 @@ namespace Game.BO
             tw.WriteLine("\t\t<ComputerOverlay>" + _computerOverlay + "</ComputerOverlay>");
             tw.WriteLine("\t\t<UnitShadows>" + _unitShadows + "</UnitShadows>");
             tw.WriteLine("\t\t<StructureShadows>" + _structureShadows + "</StructureShadows>");
-            tw.WriteLine("\t\t<PlayIntroAviAtStarup>" + _playIntroAviAtStarup + "</PlayIntroAviAtStarup>");
+            tw.WriteLine("\t\t<PlayIntroAviAtStarup>" + _playIntroAviAtStartup + "</PlayIntroAviAtStarup>");
             tw.WriteLine("\t\t<ShowCompletedObjectives>" + _showCompletedObjectives + "</ShowCompletedObjectives>");
             tw.WriteLine("\t</User>");
             tw.WriteLine("\t<Mod>");
@@ -231,15 +231,15 @@ namespace Game.BO
         /// Values set here are saved as given; the 1250 floor is only applied when the file is read
         /// back.
         /// </summary>
-        public int LODSwitchDistace
+        public int LODSwitchDistance
         {
             get
             {
-                return _lodSwitchDistace;
+                return _lodSwitchDistance;
             }
             set
             {
-                _lodSwitchDistace = value;
+                _lodSwitchDistance = value;
             }
         }
 
@@ -303,15 +303,15 @@ namespace Game.BO
             }
         }
 
-        public string AngelSystem
+        public string AngleSystem
         {
             get
             {
-                return _angelSystem;
+                return _angleSystem;
             }
             set
             {
-                _angelSystem = value;
+                _angleSystem = value;
             }
         }
 
@@ -427,15 +427,15 @@ namespace Game.BO
             }
         }
 
-        public bool PlayIntroAviAtStarup
+        public bool PlayIntroAviAtStartup
         {
             get
             {
-                return _playIntroAviAtStarup;
+                return _playIntroAviAtStartup;
             }
             set
             {
-                _playIntroAviAtStarup = value;
+                _playIntroAviAtStartup = value;
             }
         }
 

@@ -36,14 +36,14 @@ namespace Game.BO
         /// "0" or "" (no parent) is visible; otherwise the parent must be visible, and so must
         /// every parent up its chain.
         /// </summary>
-        public bool GetComponentPartentVisibility(string parentPanelID)
+        public bool GetComponentParentVisibility(string parentPanelID)
         {
             if (parentPanelID == "0" || parentPanelID == "")
             {
                 return true;
             }
             InterfaceComponentBO parent = GetComponentParent(parentPanelID);
-            return parent.Visible && GetComponentPartentVisibility(parent.ParentPanelID);
+            return parent.Visible && GetComponentParentVisibility(parent.ParentPanelID);
         }
         #endregion
 

@@ -16,8 +16,8 @@ namespace Game.BO
         /// Texture names are plain strings and null until set. This class does not switch between
         /// them when Selected changes.
         /// </summary>
-        private string _unchekcedTextureName;
-        private string _chekcedTextureName;
+        private string _uncheckedTextureName;
+        private string _checkedTextureName;
 
         #endregion
 
@@ -37,16 +37,16 @@ namespace Game.BO
             set { _group = value; }
         }
 
-        public string ChekcedTextureName
+        public string CheckedTextureName
         {
-            get { return _chekcedTextureName; }
-            set { _chekcedTextureName = value; }
+            get { return _checkedTextureName; }
+            set { _checkedTextureName = value; }
         }
 
-        public string UnchekcedTextureName
+        public string UncheckedTextureName
         {
-            get { return _unchekcedTextureName; }
-            set { _unchekcedTextureName = value; }
+            get { return _uncheckedTextureName; }
+            set { _uncheckedTextureName = value; }
         }
 
         public string Text

@@ -12,7 +12,7 @@ namespace Game.BO
         /// </summary>
         private string _originalText;
         private string _text;
-        private bool _textIsWraped;
+        private bool _textIsWrapped;
         #endregion
 
         #region methods
@@ -31,10 +31,10 @@ namespace Game.BO
             set { _text = value; }
         }
 
-        public bool TextIsWraped
+        public bool TextIsWrapped
         {
-            get { return _textIsWraped; }
-            set { _textIsWraped = value; }
+            get { return _textIsWrapped; }
+            set { _textIsWrapped = value; }
         }
         #endregion
 

@@ -21,7 +21,7 @@ namespace Game.General
         /// Snaps a position to the cell it lies in: in cell units when toGrid, else in world units;
         /// at the cell's centre when centered, else at its corner. y is kept.
         /// </summary>
-        public static TV_3DVECTOR NormilizePosition(TV_3DVECTOR position, bool toGrid, bool centered)
+        public static TV_3DVECTOR NormalizePosition(TV_3DVECTOR position, bool toGrid, bool centered)
         {
             float offset = centered ? 0.5f : 0.0f;
             float scale = toGrid ? 1.0f : Common.GridSize();

@@ -37,7 +37,7 @@ namespace Game.Handlers
         /// Every cell starts accessible but those the map blocks; the links between neighbours are
         /// followed as the cells stand when a path is asked for.
         /// </summary>
-        public void GreateGraph(MapBO map, string gamePath)
+        public void CreateGraph(MapBO map, string gamePath)
         {
             _accessible = new bool[_nodes.GetLength(0), _nodes.GetLength(1)];
             for (int x = 0; x < _nodes.GetLength(0); x++)
@@ -52,7 +52,7 @@ namespace Game.Handlers
         /// </summary>
         public bool CheckIsAccessible(TV_3DVECTOR position)
         {
-            TV_3DVECTOR cell = Helper.NormilizePosition(position, true, false);
+            TV_3DVECTOR cell = Helper.NormalizePosition(position, true, false);
             return IsAccessible((int)cell.x, (int)cell.z);
         }
 
@@ -90,8 +90,8 @@ namespace Game.Handlers
         /// </summary>
         public TVPath GetPath(TV_3DVECTOR from, TV_3DVECTOR to, bool allowDiagonal)
         {
-            TV_3DVECTOR startCell = Helper.NormilizePosition(from, true, false);
-            TV_3DVECTOR targetCell = Helper.NormilizePosition(to, true, false);
+            TV_3DVECTOR startCell = Helper.NormalizePosition(from, true, false);
+            TV_3DVECTOR targetCell = Helper.NormalizePosition(to, true, false);
             int sx = (int)startCell.x, sy = (int)startCell.z, tx = (int)targetCell.x, ty = (int)targetCell.z;
             int columns = _accessible.GetLength(0), rows = _accessible.GetLength(1);
             if (sx < 0 || sy < 0 || sx >= columns || sy >= rows || !IsAccessible(tx, ty))

@@ -22,7 +22,7 @@ namespace Game.Handlers
             _atmosphere.Fog_Enable(true);
         }
 
-        public void DisableFod()
+        public void DisableFog()
         {
             _atmosphere.Fog_Enable(false);
         }

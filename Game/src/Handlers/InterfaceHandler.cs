@@ -765,10 +765,10 @@ namespace Game.Handlers
                 // Texture names are stored without their last four characters, the same as
                 // background images. Both the checked and unchecked attributes are required when
                 // <images> exists.
-                newCheckbox.UnchekcedTextureName = file.Substring(0, file.Length - 4);
+                newCheckbox.UncheckedTextureName = file.Substring(0, file.Length - 4);
 
                 file = nodeImages.Attributes["checked"].Value;
-                newCheckbox.ChekcedTextureName = file.Substring(0, file.Length - 4);
+                newCheckbox.CheckedTextureName = file.Substring(0, file.Length - 4);
             }            
 
             AddEvents(xmlNodeInterfaceCheckbox, newCheckbox.LstEvents);
@@ -792,10 +792,10 @@ namespace Game.Handlers
             if (nodeImages != null)
             {
                 string file = nodeImages.Attributes["unchecked"].Value;
-                newRadioButton.UnchekcedTextureName = file.Substring(0, file.Length - 4);
+                newRadioButton.UncheckedTextureName = file.Substring(0, file.Length - 4);
 
                 file = nodeImages.Attributes["checked"].Value;
-                newRadioButton.ChekcedTextureName = file.Substring(0, file.Length - 4);
+                newRadioButton.CheckedTextureName = file.Substring(0, file.Length - 4);
             }
 
             // Selection

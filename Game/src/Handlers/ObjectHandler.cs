@@ -27,7 +27,7 @@ namespace Game.Handlers
             _markerVisible = collResLand.IsCollision();
             if (_markerVisible)
             {
-                TV_3DVECTOR cell = Helper.NormilizePosition(collResLand.GetCollisionImpact(), false, true);
+                TV_3DVECTOR cell = Helper.NormalizePosition(collResLand.GetCollisionImpact(), false, true);
                 _marker.SetPosition(cell.x, landscapeHandler.GetHeight(cell), cell.z);
             }
         }

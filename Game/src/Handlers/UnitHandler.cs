@@ -45,7 +45,7 @@ namespace Game.Handlers
                 unit.Model.SetPosition(position.x, map.Altitude, position.z);
                 unit.MaxSpeed = Helper.ReadFloat(template, "maxspeed");
                 unit.RoadPriority = int.Parse(template.Attributes["roadpriority"].Value);
-                unit.OccupiedCell = Helper.NormilizePosition(position, true, false);
+                unit.OccupiedCell = Helper.NormalizePosition(position, true, false);
                 aiHandler.MakeInaccessible(unit.OccupiedCell);
                 UnitList.Add(unit);
             }
@@ -87,7 +87,7 @@ namespace Game.Handlers
                     }
                 }
 
-                TV_3DVECTOR cell = Helper.NormilizePosition(unit.Model.GetPosition(), true, false);
+                TV_3DVECTOR cell = Helper.NormalizePosition(unit.Model.GetPosition(), true, false);
                 if (cell.x != unit.OccupiedCell.x || cell.z != unit.OccupiedCell.z)
                     aiHandler.MakeAccessible(unit.OccupiedCell);
                 aiHandler.MakeInaccessible(cell);
