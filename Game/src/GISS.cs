@@ -34,7 +34,7 @@ namespace Game
                 if (InterfaceHandler.LstInterfaces[i].Visible)
                 {
                     // Draw every component of the interface
-                    DrawInterface2D(core, inputHandler, textureHandler, screenSize, (InterfaceBO)InterfaceHandler.LstInterfaces[i]);
+                    DrawInterface2D(core, inputHandler, textureHandler, screenSize, InterfaceHandler.LstInterfaces[i]);
                 }
             }          
         }
@@ -44,7 +44,7 @@ namespace Game
         {
             for (int i = 0; i < Interface.LstComponents.Count; i++)
             {
-                InterfaceComponentBO interfaceComponent = (InterfaceComponentBO)Interface.LstComponents[i];
+                InterfaceComponentBO interfaceComponent = Interface.LstComponents[i];
                 // A component is drawn only when both it and its parent panel are visible. Later
                 // components in LstComponents are drawn over earlier ones, so a panel must come
                 // before its children.
@@ -170,7 +170,7 @@ namespace Game
             _vecEnd = CalculateComponentEndPosition(screenSize, list, Interface);
             for (int i = 0; i < list.LstItems.Count; i++)
             {
-                if (((ListItemBO)list.LstItems[i]).Selected)
+                if (list.LstItems[i].Selected)
                 {
                     core.ScreenTv.Draw_FilledBox(_vecStart.x + list.LeftPadding, _vecStart.y + (textHeight * i) + list.TopPadding,
                         _vecEnd.x, _vecStart.y + (textHeight * (i + 1)) + list.TopPadding,
@@ -345,7 +345,7 @@ namespace Game
             {
                 if (InterfaceHandler.LstInterfaces[i].Visible)
                 {
-                    DrawInterfaceText(core, screenSize, (InterfaceBO)InterfaceHandler.LstInterfaces[i]);
+                    DrawInterfaceText(core, screenSize, InterfaceHandler.LstInterfaces[i]);
                 }
             }          
         }
@@ -484,15 +484,15 @@ namespace Game
                 // of an empty list.
                 if (list.LstItems.Count > 0)
                 {
-                    CalculateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, ((ListItemBO)list.LstItems[0]).Text,
+                    CalculateComponentTextVectors(screenSize, list, Interface, "left", GetTextWidth(core, list.LstItems[0].Text,
                         _useStyle.Font.ID),
-                        GetTextHeight(core, ((ListItemBO)list.LstItems[0]).Text, _useStyle.Font.ID));
+                        GetTextHeight(core, list.LstItems[0].Text, _useStyle.Font.ID));
                     // Text rows use the height of the first item's text, while highlights and hit
                     // tests use "abc". The two grids line up only when these heights match.
-                    float textHeight = GetTextHeight(core, ((ListItemBO)list.LstItems[0]).Text, _useStyle.Font.ID);
+                    float textHeight = GetTextHeight(core, list.LstItems[0].Text, _useStyle.Font.ID);
                     for (int i = 0; i < list.LstItems.Count; i++)
                     {
-                        core.ScreenText.NormalFont_DrawText(((ListItemBO)list.LstItems[i]).Text,
+                        core.ScreenText.NormalFont_DrawText(list.LstItems[i].Text,
                             _vecStart.x + list.LeftPadding, _vecStart.y + (textHeight * i) + list.TopPadding,
                             core.Globals.RGBA(textColor.r, textColor.g, textColor.b, textColor.a), _useStyle.Font.ID);
                     }
@@ -595,7 +595,7 @@ namespace Game
                 {
                     // Check events for every component
                     CheckInterfaceEvents(core, screenSize, inputHandler, gameStateBo, gameInfo, gameSettings, 
-                        (InterfaceBO)InterfaceHandler.LstInterfaces[i], modHandler);
+                        InterfaceHandler.LstInterfaces[i], modHandler);
                 }
             }
         }
@@ -606,7 +606,7 @@ namespace Game
         {
             for (int i = 0; i < Interface.LstComponents.Count; i++)
             {
-                InterfaceComponentBO interfaceComponent = (InterfaceComponentBO)Interface.LstComponents[i];
+                InterfaceComponentBO interfaceComponent = Interface.LstComponents[i];
                 // Only the component's own visibility is tested here. Parent panel visibility is
                 // checked per type in CheckComponentEvents.
                 if (interfaceComponent.Visible)

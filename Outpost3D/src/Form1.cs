@@ -46,12 +46,6 @@ namespace Outpost3D
 
         #endregion
 
-        #region Debug
-
-        private TVPath _tmpPath;
-
-        #endregion
-
         #region Constructor
 
         public Form1()
@@ -424,9 +418,7 @@ namespace Outpost3D
                         if (_selectionHandler.SelectedUnitList.Count > 0)
                         {
                             _aiHandler.MakeAccessible(Game.General.Helper.NormalizePosition(selectedUnit.Model.GetPosition(), true, false));
-                            // This holds only the most recently assigned path.
-                            _tmpPath = _aiHandler.GetPath(selectedUnit.Model.GetPosition(), target, true);
-                            _unitHandler.AssignPath(selectedUnit, _tmpPath);
+                            _unitHandler.AssignPath(selectedUnit, _aiHandler.GetPath(selectedUnit.Model.GetPosition(), target, true));
                         }
                     }
                 }

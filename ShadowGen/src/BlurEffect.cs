@@ -20,12 +20,10 @@ namespace ShadowGen
 		{
 			GaussianStandardDeviation = GaussianKernel.IdealStandardDeviation(GaussianTaps);
 
-			int Taps = GaussianTaps;
-
 			if (blurShader != null) blurShader.Destroy();
 
 			blurShader = ShadowGenTV.Scene.CreateShader("Fast Guassian");
-			blurShader.AddDefine("TAPS", Convert.ToString(Taps));
+			blurShader.AddDefine("TAPS", Convert.ToString(GaussianTaps));
 
 			const string effectFile = @"//#define TAPS 5
 //#define TAPS 9
@@ -240,14 +238,12 @@ technique ShaderModel2 {
 		{
 			float[] weights, offsets;
 
-			int Taps = GaussianTaps;
+			GaussianKernel.GetFastWeights(GaussianTaps, GaussianStandardDeviation, out weights, out offsets);
 
-			GaussianKernel.GetFastWeights(Taps, GaussianStandardDeviation, out weights, out offsets);
-
-			if (Taps != 5)
+			if (GaussianTaps != 5)
 				blurShader.SetEffectParamFloat("centerTapWeight", weights[0]);
 
-            switch (Taps)
+            switch (GaussianTaps)
             {
                 case 5:
                     blurShader.SetEffectParamVector3("tapWeights", new TV_3DVECTOR(weights[1], weights[0], weights[1]));

@@ -233,7 +233,7 @@ namespace ShadowGen
             //End Color Channels
 	
             //Because UV (0, 0) is in the upper left corner of a texture, and our texture space use UV like OpenGL ((0, 0) in the lower left corner).
-            float k = 0.5f + (0.5f / (float)nShadowMapSize) ;
+            float k = 0.5f + (0.5f / nShadowMapSize) ;
 	        // Row-vector matrix: x' = 0.5x + k and y' = -0.5y + k, while z passes through. For
 	        // example, with a 1024 map k = 0.5 + 0.5/1024 ≈ 0.50049, so clip x = -1 gives u ≈
 	        // 0.00049 (half a texel) and clip y = 1 gives v ≈ 0.00049.
@@ -2850,7 +2850,7 @@ technique shadowed
             float fClosePlane, fFarPlane;
             for (int i = 0; i < CONST_SPLIT_COUNT; i++)
             {
-                fClosePlane = (float)i / (float)CONST_SPLIT_COUNT;
+                fClosePlane = (float)i / CONST_SPLIT_COUNT;
                 // Logarithmic split position for fraction i/N: near * (far/near)^(i/N). For
                 // example, with near 1, far 100 and N 2, split 1 is at 10.
                 fFarPlane = ShadowCam.NearPlane * (float)System.Math.Pow(ShadowCam.FarPlane / ShadowCam.NearPlane, fClosePlane);
@@ -2889,9 +2889,8 @@ technique shadowed
         /// </summary>
         private void CalculateFrustumCorners(float fNear, float fFar)
         {
-            float fAspectRatio, fFovY, fHNear, fWNear, fHFar, fWFar;
+            float fFovY, fHNear, fWNear, fHFar, fWFar;
             TV_3DVECTOR vCenterNear = new TV_3DVECTOR(0.0f, 0.0f, 0.0f), vCenterFar;
-            TV_3DVECTOR vOffsetY, vOffsetX;
             TV_3DVECTOR vCameraPos = ShadowCam.Position;
             TV_3DVECTOR vCameraLook = ShadowCam.LookAt;
 
@@ -3179,7 +3178,7 @@ technique shadowed
             BlurYRen.SetNewCamera(ShadowGenTV.TV.GetCamera());
             nShadowMapSize = ShadowRes;
             //Because UV (0, 0) is in the upper left corner of a texture, and our texture space use UV like OpenGL ((0, 0) in the lower left corner).
-            float k = 0.5f + (0.5f / (float)nShadowMapSize);
+            float k = 0.5f + (0.5f / nShadowMapSize);
             mShadowMapTextureMatrix = new TV_3DMATRIX(0.5f, 0.0f, 0.0f, 0.0f,
                                                         0.0f, -0.5f, 0.0f, 0.0f,
                                                         0.0f, 0.0f, 1.0f, 0.0f,

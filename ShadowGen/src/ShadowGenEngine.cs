@@ -166,8 +166,8 @@ namespace ShadowGen
         /// </summary>
         public void Render()
         {
-            halfPixel.x = (0.5f) / (float)ShadowGenTV.TV.GetViewport().GetWidth();
-            halfPixel.y = (0.5f) / (float)ShadowGenTV.TV.GetViewport().GetHeight();
+            halfPixel.x = 0.5f / ShadowGenTV.TV.GetViewport().GetWidth();
+            halfPixel.y = 0.5f / ShadowGenTV.TV.GetViewport().GetHeight();
             Composite.SetEffectParamVector2("halfPixel", halfPixel);
             ShadowGenTV.ScreenFor2D.Draw_FullscreenQuadWithShader(Composite, 0, 0, 1, 1);
         }

@@ -431,7 +431,7 @@ namespace Game.Handlers
             {
                 for (int j = 0; j < LstInterfaces[i].LstComponents.Count; j++)
                 {
-                    Component = (InterfaceComponentBO)LstInterfaces[i].LstComponents[j];
+                    Component = LstInterfaces[i].LstComponents[j];
 
                     if (Component.ID == id)
                     {
