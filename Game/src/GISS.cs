@@ -383,8 +383,8 @@ namespace Game
                 }
                 else if (Interface.LstComponents[i] is TextBoxBO)
                 {
-                    TextBoxBO checkBox = (TextBoxBO)Interface.LstComponents[i];
-                    DrawTextBoxText(core, screenSize, Interface, checkBox);
+                    TextBoxBO textBox = (TextBoxBO)Interface.LstComponents[i];
+                    DrawTextBoxText(core, screenSize, Interface, textBox);
                 }
             }
         }
@@ -1358,12 +1358,12 @@ namespace Game
 		    return isOverButton;
         }
 
-        public static string WordWrapText(TVScreen2DText screenText, string text, int fontName, float maxWidth)
+        public static string WordWrapText(TVScreen2DText screenText, string text, int font, float maxWidth)
         {
             float newtextWidth = 0;
             float newtextHeight = 0;
 
-            screenText.TextureFont_GetTextSize(text, fontName, ref newtextWidth, ref newtextHeight);
+            screenText.TextureFont_GetTextSize(text, font, ref newtextWidth, ref newtextHeight);
             // Convert.ToInt64 rounds the measured width to the nearest whole number before
             // comparing. Text that already fits is returned unchanged, with no markers inserted.
             if (Convert.ToInt64(newtextWidth) > maxWidth)
@@ -1383,10 +1383,10 @@ namespace Game
                 // "three" moves to the next line.
                 for (int i = 0; i <= allParts.GetUpperBound(0); )
                 {
-                    string testtext1 = newtext + allParts[i];
+                    string testText = newtext + allParts[i];
                     // Figure out if this string *plus* the text already put on
                     // the line is going to be too long.
-                    screenText.TextureFont_GetTextSize(testtext1, fontName, ref newtextWidth, ref newtextHeight);
+                    screenText.TextureFont_GetTextSize(testText, font, ref newtextWidth, ref newtextHeight);
                     // The IsNullOrEmpty test always places the first word of a line, even one
                     // wider than maxWidth. Since i only advances in this branch, removing the test
                     // would make an over-long word loop forever.

@@ -10,8 +10,8 @@ namespace ShadowGen
         #region Variables
         TVCameraFactory CamFac = new TVCameraFactory();
 
-        //Constant Variables
-        int CONST_SPLIT_COUNT = 2;                              //Number of Splits.
+        //Split Variables
+        int nSplitCount = 2;                                    //Number of Splits.
 
         //Shadow Variables
         public TVRenderSurface Depth;                           //Depth Render Target                          
@@ -174,7 +174,7 @@ namespace ShadowGen
             LightDir = vLightDir;
             // Every per-split array below is sized from this count, so it must be set before any
             // of them are allocated.
-            CONST_SPLIT_COUNT = NumberOfSplits;
+            nSplitCount = NumberOfSplits;
 
             //Create Shadow Camera
             ShadowCam = new CShadowCamera(ShadowGenTV.TV.GetCamera());
@@ -202,7 +202,7 @@ namespace ShadowGen
             fSplitLambda = 0.3f;
             nShadowMapSize = ShadowSize;
             vUpVector = new TV_3DVECTOR(0.0f, 1.0f, 0.0f);
-            faSplitDistances = new float[CONST_SPLIT_COUNT + 1];
+            faSplitDistances = new float[nSplitCount + 1];
 
             // Overwrites the raw direction stored above with a unit vector, since EnclosePoints
             // builds its basis from it.
@@ -211,12 +211,12 @@ namespace ShadowGen
             pSceneBoundingBox = new CBoundingBox();
             vaFrustumCorners = new TV_3DVECTOR[8];
 
-            fLightFarPlanes = new float[CONST_SPLIT_COUNT];
-            maLightViewProjection = new TV_3DMATRIX[CONST_SPLIT_COUNT];
-            maShadowMapTextureMatrices = new TV_3DMATRIX[CONST_SPLIT_COUNT];
+            fLightFarPlanes = new float[nSplitCount];
+            maLightViewProjection = new TV_3DMATRIX[nSplitCount];
+            maShadowMapTextureMatrices = new TV_3DMATRIX[nSplitCount];
             fExtraDistance = 0.0f;
             //Color Channels
-	        baSplitColorChannels = new bool[CONST_SPLIT_COUNT][];
+	        baSplitColorChannels = new bool[nSplitCount][];
 
             // Channel masks per split: split n writes only component n. Index 1 is always filled,
             // so a count of 1 would overflow this array.
@@ -224,10 +224,10 @@ namespace ShadowGen
             baSplitColorChannels[1] = new bool[]{ false, true, false, false };
 
 
-		    if( CONST_SPLIT_COUNT == 3 || CONST_SPLIT_COUNT == 4 )
+		    if( nSplitCount == 3 || nSplitCount == 4 )
 			    baSplitColorChannels[2] = new bool[]{ false, false, true, false };
 
-		    if( CONST_SPLIT_COUNT == 4 )
+		    if( nSplitCount == 4 )
 			    baSplitColorChannels[3] = new bool[]{ false, false, false, true };
 
             //End Color Channels
@@ -248,7 +248,7 @@ namespace ShadowGen
 
             //String Builder Depending on Split Count.
             string EffectString = "";
-            if(CONST_SPLIT_COUNT == 2)
+            if(nSplitCount == 2)
                 EffectString = 
 ("\r\n" +
 @"float4 materialDiffuse : DIFFUSE;
@@ -453,7 +453,7 @@ technique depth
 ");
             
 
-            else if (CONST_SPLIT_COUNT == 3)
+            else if (nSplitCount == 3)
                 EffectString =
 ("\r\n" +
 @"float4 materialDiffuse : DIFFUSE;
@@ -657,7 +657,7 @@ technique depth
 }
 ");
 
-            else if (CONST_SPLIT_COUNT == 4)
+            else if (nSplitCount == 4)
                 EffectString =
 ("\r\n" +
 @"float4 materialDiffuse : DIFFUSE;
@@ -867,7 +867,7 @@ technique depth
             Shadow.SetEffectParamVector3("g_vLightDirection", -1 * LightDir);
 
             string EffectString2 = "";
-            if (CONST_SPLIT_COUNT == 2)
+            if (nSplitCount == 2)
                 EffectString2 =
 ("///////////////////////////////////////////////////\r\n" +
 @"// Example file for custom actor shaders using GPU
@@ -1170,7 +1170,7 @@ technique depth
 		PixelShader = compile ps_2_0 ActorDepthPixelShader();
 	}
 }");
-            else if (CONST_SPLIT_COUNT == 3)
+            else if (nSplitCount == 3)
                 EffectString2 =
 ("///////////////////////////////////////////////////\r\n" +
 @"// Example file for custom actor shaders using GPU
@@ -1473,7 +1473,7 @@ technique depth
 		PixelShader = compile ps_2_0 ActorDepthPixelShader();
 	}
 }");
-            else if (CONST_SPLIT_COUNT == 4)
+            else if (nSplitCount == 4)
                 EffectString2 =
 ("///////////////////////////////////////////////////\r\n" +
 @"// Example file for custom actor shaders using GPU
@@ -1782,7 +1782,7 @@ technique depth
             ShadowActor.SetEffectParamVector3("g_vLightDirection", -1 * LightDir);
 
             string EffectString3 = "";
-            if (CONST_SPLIT_COUNT == 2)
+            if (nSplitCount == 2)
                 EffectString3 =
             @"float4x3 World[52] : MINIMESH_WORLD;
 float4x4 g_mCameraViewProj : VIEWPROJ;
@@ -1968,7 +1968,7 @@ technique depth
 		PixelShader = compile ps_3_0 PS_DepthMap();
 	}
 }";
-            else if (CONST_SPLIT_COUNT == 3)
+            else if (nSplitCount == 3)
                 EffectString3 =
             @"float4x3 World[52] : MINIMESH_WORLD;
 float4x4 g_mCameraViewProj : VIEWPROJ;
@@ -2154,7 +2154,7 @@ technique depth
 		PixelShader = compile ps_3_0 PS_DepthMap();
 	}
 }";
-            else if (CONST_SPLIT_COUNT == 4)
+            else if (nSplitCount == 4)
                 EffectString3 =
             @"float4x3 World[52] : MINIMESH_WORLD;
 float4x4 g_mCameraViewProj : VIEWPROJ;
@@ -2704,11 +2704,11 @@ technique shadowed
                 ShadowMiniMesh.SetTechnique("depth");
                 TV_3DMATRIX lView;
                 TV_3DMATRIX lProj;
-                for (int i = 0; i < CONST_SPLIT_COUNT; ++i)
+                for (int i = 0; i < nSplitCount; ++i)
                 {
                     // Each split's light matrices are fitted to the camera frustum slice between
                     // two consecutive split distances, so faSplitDistances must hold
-                    // CONST_SPLIT_COUNT + 1 entries in increasing order.
+                    // nSplitCount + 1 entries in increasing order.
                     CalculateFrustumCorners(faSplitDistances[i], faSplitDistances[i + 1]);
                     EnclosePoints(out lView, out lProj, i);
                     // RenderDepthMap also stores this split's light view-projection and texture
@@ -2718,16 +2718,16 @@ technique shadowed
                 }
 
                 //Render Shadows.
-                Shadow.SetEffectParamMatrixArray("g_mShadowMap", maShadowMapTextureMatrices, CONST_SPLIT_COUNT);
-                Shadow.SetEffectParamMatrixArray("g_mLightViewProj", maLightViewProjection, CONST_SPLIT_COUNT);
+                Shadow.SetEffectParamMatrixArray("g_mShadowMap", maShadowMapTextureMatrices, nSplitCount);
+                Shadow.SetEffectParamMatrixArray("g_mLightViewProj", maLightViewProjection, nSplitCount);
                 Shadow.SetTechnique("shadowed");
 
-                ShadowActor.SetEffectParamMatrixArray("g_mShadowMap", maShadowMapTextureMatrices, CONST_SPLIT_COUNT);
-                ShadowActor.SetEffectParamMatrixArray("g_mLightViewProj", maLightViewProjection, CONST_SPLIT_COUNT);
+                ShadowActor.SetEffectParamMatrixArray("g_mShadowMap", maShadowMapTextureMatrices, nSplitCount);
+                ShadowActor.SetEffectParamMatrixArray("g_mLightViewProj", maLightViewProjection, nSplitCount);
                 ShadowActor.SetTechnique("shadowed");
 
-                ShadowMiniMesh.SetEffectParamMatrixArray("g_mShadowMap", maShadowMapTextureMatrices, CONST_SPLIT_COUNT);
-                ShadowMiniMesh.SetEffectParamMatrixArray("g_mLightViewProj", maLightViewProjection, CONST_SPLIT_COUNT);
+                ShadowMiniMesh.SetEffectParamMatrixArray("g_mShadowMap", maShadowMapTextureMatrices, nSplitCount);
+                ShadowMiniMesh.SetEffectParamMatrixArray("g_mLightViewProj", maLightViewProjection, nSplitCount);
                 ShadowMiniMesh.SetTechnique("shadowed");
 
                 // Re-enables all four colour channels after the depth passes. The last split pass
@@ -2848,9 +2848,9 @@ technique shadowed
         private void CalculateSplitDistances()
         {
             float fClosePlane, fFarPlane;
-            for (int i = 0; i < CONST_SPLIT_COUNT; i++)
+            for (int i = 0; i < nSplitCount; i++)
             {
-                fClosePlane = (float)i / CONST_SPLIT_COUNT;
+                fClosePlane = (float)i / nSplitCount;
                 // Logarithmic split position for fraction i/N: near * (far/near)^(i/N). For
                 // example, with near 1, far 100 and N 2, split 1 is at 10.
                 fFarPlane = ShadowCam.NearPlane * (float)System.Math.Pow(ShadowCam.FarPlane / ShadowCam.NearPlane, fClosePlane);
@@ -2865,22 +2865,22 @@ technique shadowed
             // The ends are pinned to the exact camera planes, so the loop's value for i = 0 is
             // replaced and index N is written here because the loop never reaches it.
             faSplitDistances[0] = ShadowCam.NearPlane;
-            faSplitDistances[CONST_SPLIT_COUNT] = ShadowCam.FarPlane;
+            faSplitDistances[nSplitCount] = ShadowCam.FarPlane;
             //Set FarPlanes
             float[] Set = { faSplitDistances[1] };
             // The shader compares depth against every entry of g_fSplitDistances and counts how
             // many it exceeds, so the entries start at the first inner boundary. A depth beyond
             // every entry would index one past the last split.
-            if (CONST_SPLIT_COUNT == 2) { float[] Set1 = { faSplitDistances[1], faSplitDistances[2] }; Set = Set1; }
-            if (CONST_SPLIT_COUNT == 3) { float[] Set1 = { faSplitDistances[1], faSplitDistances[2], faSplitDistances[3], 0.0f }; Set = Set1; }
-            if (CONST_SPLIT_COUNT == 4) { float[] Set1 = { faSplitDistances[1], faSplitDistances[2], faSplitDistances[3], faSplitDistances[4] }; Set = Set1; }
+            if (nSplitCount == 2) { float[] Set1 = { faSplitDistances[1], faSplitDistances[2] }; Set = Set1; }
+            if (nSplitCount == 3) { float[] Set1 = { faSplitDistances[1], faSplitDistances[2], faSplitDistances[3], 0.0f }; Set = Set1; }
+            if (nSplitCount == 4) { float[] Set1 = { faSplitDistances[1], faSplitDistances[2], faSplitDistances[3], faSplitDistances[4] }; Set = Set1; }
 
 
-            // Only CONST_SPLIT_COUNT values are sent, which matches the float2, float3 or float4
+            // Only nSplitCount values are sent, which matches the float2, float3 or float4
             // the effect string declares for that split count.
-            Shadow.SetEffectParamFloatArray("g_fSplitDistances", Set, CONST_SPLIT_COUNT);
-            ShadowActor.SetEffectParamFloatArray("g_fSplitDistances", Set, CONST_SPLIT_COUNT);
-            ShadowMiniMesh.SetEffectParamFloatArray("g_fSplitDistances", Set, CONST_SPLIT_COUNT);
+            Shadow.SetEffectParamFloatArray("g_fSplitDistances", Set, nSplitCount);
+            ShadowActor.SetEffectParamFloatArray("g_fSplitDistances", Set, nSplitCount);
+            ShadowMiniMesh.SetEffectParamFloatArray("g_fSplitDistances", Set, nSplitCount);
         }
 
         /// <summary>

@@ -24,22 +24,22 @@ namespace Game.BO
         {
 
             ////Clear old objectives
-            EventBO Event1 = new EventBO();
-            Event1.Command = "Clear";
-            Event1.Parameter1 = "list";
+            EventBO listEvent = new EventBO();
+            listEvent.Command = "Clear";
+            listEvent.Parameter1 = "list";
             // This list id must match the one used for AddTo below.
-            Event1.Parameter2 = "12130";
-            GISS.DoClearCommand(Event1);
+            listEvent.Parameter2 = "12130";
+            GISS.DoClearCommand(listEvent);
 
             for (int i = 0; i < this.LstObjectives.Count; i++)
             {
-                // Event1 is reused, so each field is rewritten on every pass, and Parameter3
+                // listEvent is reused, so each field is rewritten on every pass, and Parameter3
                 // carries the current objective name.
-                Event1.Command = "AddTo";
-                Event1.Parameter1 = "list";
-                Event1.Parameter2 = "12130";
-                Event1.Parameter3 = this.LstObjectives[i].Name;
-                GISS.DoAddToCommand(Event1);
+                listEvent.Command = "AddTo";
+                listEvent.Parameter1 = "list";
+                listEvent.Parameter2 = "12130";
+                listEvent.Parameter3 = this.LstObjectives[i].Name;
+                GISS.DoAddToCommand(listEvent);
             }
         }
 
@@ -50,12 +50,12 @@ namespace Game.BO
         /// </summary>
         public void LoadObjectives(XmlNodeList xmlNodeMission)
         {
-            MissionObjectiveBO _MissionObjective;
+            MissionObjectiveBO missionObjective;
             foreach (XmlNode xmlNodeObjective in xmlNodeMission)
             {
-                _MissionObjective = new MissionObjectiveBO();
-                _MissionObjective.Name = xmlNodeObjective.Attributes["name"].Value;
-                this.LstObjectives.Add(_MissionObjective);
+                missionObjective = new MissionObjectiveBO();
+                missionObjective.Name = xmlNodeObjective.Attributes["name"].Value;
+                this.LstObjectives.Add(missionObjective);
             }
         }
 

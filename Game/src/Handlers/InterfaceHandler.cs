@@ -543,15 +543,15 @@ namespace Game.Handlers
                     }
 
                     // Loading the Line
-                    foreach (XmlNode nodePanel in nodeScript.SelectNodes("line"))
+                    foreach (XmlNode nodeLine in nodeScript.SelectNodes("line"))
                     {
                         // Lines get only the base attributes. They have no events and no hover
                         // style.
-                        LineBO newPanel = new LineBO();
+                        LineBO newLine = new LineBO();
 
-                        LoadInterfaceComponentBase(newPanel, nodePanel);
+                        LoadInterfaceComponentBase(newLine, nodeLine);
 
-                        newInterface.LstComponents.Add(newPanel);                                            
+                        newInterface.LstComponents.Add(newLine);                                            
                     }
 
                     // Loading the labels

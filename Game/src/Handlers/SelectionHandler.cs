@@ -148,40 +148,40 @@ namespace Game.Handlers
         {
             float x = 0;
             float y = 0;
-            TV_2DVECTOR tempS;
-            TV_2DVECTOR tempE;
+            TV_2DVECTOR boxMin;
+            TV_2DVECTOR boxMax;
 
 
             // Sort the corners so a drag in any direction gives the same box. Dragging from
             // (300,200) to (100,50) tests x in 100..300 and y in 50..200.
             if (_boxSelectStart.x < _boxSelectEnd.x)
             {
-                tempS.x = _boxSelectStart.x;
-                tempE.x = _boxSelectEnd.x;
+                boxMin.x = _boxSelectStart.x;
+                boxMax.x = _boxSelectEnd.x;
             }
             else
             {
-                tempE.x = _boxSelectStart.x;
-                tempS.x = _boxSelectEnd.x;
+                boxMax.x = _boxSelectStart.x;
+                boxMin.x = _boxSelectEnd.x;
             }
             if (_boxSelectStart.y < _boxSelectEnd.y)
             {
-                tempS.y = _boxSelectStart.y;
-                tempE.y = _boxSelectEnd.y;
+                boxMin.y = _boxSelectStart.y;
+                boxMax.y = _boxSelectEnd.y;
             }
             else
             {
-                tempE.y = _boxSelectStart.y;
-                tempS.y = _boxSelectEnd.y;
+                boxMax.y = _boxSelectStart.y;
+                boxMin.y = _boxSelectEnd.y;
             }
 
             screen2DImmediate.Math_3DPointTo2D(vec, ref x, ref y);
             // The comparisons are strict, so a unit projected exactly onto the border is not
             // inside.
-            if (x > tempS.x)
-                if (x < tempE.x)
-                    if (y > tempS.y)
-                        if (y < tempE.y)
+            if (x > boxMin.x)
+                if (x < boxMax.x)
+                    if (y > boxMin.y)
+                        if (y < boxMax.y)
                             return true;
             return false;
         }
