@@ -519,10 +519,10 @@ namespace Outpost3D
 
                 // There is one row per selected unit, 10 pixels apart, with columns at x = 50,
                 // 125, 225 and 325.
-                _core.ScreenText.NormalFont_DrawText("W: " + unit.Wait, 50, 50 + 10 * i, _core.Globals.RGBA(1, 1, 1, 1));
-                _core.ScreenText.NormalFont_DrawText("M: " + unit.IsMoving, 125, 50 + 10 * i, _core.Globals.RGBA(1, 1, 1, 1));
-                _core.ScreenText.NormalFont_DrawText("S: " + unit.Speed + "/" + unit.MaxSpeed, 225, 50 + 10 * i, _core.Globals.RGBA(1, 1, 1, 1));
-                _core.ScreenText.NormalFont_DrawText("RP: " + unit.RoadPriority, 325, 50 + 10 * i, _core.Globals.RGBA(1, 1, 1, 1));
+                _core.ScreenText.NormalFont_DrawText("W: " + unit.Wait, 50, 50 + 10 * i, ColorCollection.White);
+                _core.ScreenText.NormalFont_DrawText("M: " + unit.IsMoving, 125, 50 + 10 * i, ColorCollection.White);
+                _core.ScreenText.NormalFont_DrawText("S: " + unit.Speed + "/" + unit.MaxSpeed, 225, 50 + 10 * i, ColorCollection.White);
+                _core.ScreenText.NormalFont_DrawText("RP: " + unit.RoadPriority, 325, 50 + 10 * i, ColorCollection.White);
             }
             _core.ScreenText.Action_EndText();
         }
