@@ -2672,9 +2672,9 @@ technique shadowed
             #region Shader Setup.
             // Shadow-receiving objects are reassigned their shadow shader each update, before the
             // depth technique is switched on below.
-            foreach (TVMesh Meshs in Meshes)
+            foreach (TVMesh Mesh in Meshes)
             {
-                Meshs.SetShader(Shadow);
+                Mesh.SetShader(Shadow);
             }
             foreach (TVLandscape Land in Lands)
             {
@@ -2989,20 +2989,20 @@ technique shadowed
             vCenter *= 0.5f;
 
             float SceneExtends = fExtraDistance;
-            float m_SceneBackExtendScale = 50.0f;
+            float fSceneBackExtendScale = 50.0f;
             // The light depth range covers the slice depth plus a fixed 50 units and
             // ExtraDistance, so casters between the light and the slice are still captured.
-            float uFarPlane = vLength[2] + m_SceneBackExtendScale + SceneExtends;
+            float uFarPlane = vLength[2] + fSceneBackExtendScale + SceneExtends;
 
             // The eye is moved back against the light direction by half the slice depth plus the
             // same extension, so the whole slice lies in front of it.
-            TV_3DVECTOR vEyePos = vCenter - vFrustumDirection[2] * (vLength[2] * 0.5f + (m_SceneBackExtendScale + SceneExtends));
+            TV_3DVECTOR vEyePos = vCenter - vFrustumDirection[2] * (vLength[2] * 0.5f + (fSceneBackExtendScale + SceneExtends));
 
             //Create view matrix from the eye position, frustum center, and up vector.
             mLightView = MathHelpers.MatrixLookAtLH(vEyePos, vCenter, vUpVector);
 
             //Create an orthographic projection matrix from length of the frustum
-            mLightProj = MathHelpers.MatrixOrthoLH(vLength[0], vLength[1], -m_SceneBackExtendScale, uFarPlane);
+            mLightProj = MathHelpers.MatrixOrthoLH(vLength[0], vLength[1], -fSceneBackExtendScale, uFarPlane);
 
             fLightFarPlanes[nSplit] = uFarPlane;
         }
