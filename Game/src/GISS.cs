@@ -311,6 +311,7 @@ namespace Game
         private static TV_2DVECTOR CalculateComponentEndPosition(TV_2DVECTOR screenSize, InterfaceComponentBO interfaceComponent, InterfaceBO Interface)
         {
             // Calculate start position
+            TV_2DVECTOR vecStart = CalculateComponentStartPosition(screenSize, interfaceComponent, Interface);
             float componentWidth = interfaceComponent.Width;
             if (componentWidth == -1)
             {
@@ -329,14 +330,11 @@ namespace Game
                     TV_2DVECTOR vecPanelEnd = CalculateComponentEndPosition(screenSize, Interface.GetComponentParent(interfaceComponent.ParentPanelID), Interface);
                     // A child with height -1 reaches down to the parent's end less BottomMargin.
                     // For example, a parent ending at y 600 with BottomMargin 10 ends it at 590.
-                    componentHeight = vecPanelEnd.y - interfaceComponent.BottomMargin - CalculateComponentStartPosition(screenSize, interfaceComponent, Interface).y;
+                    componentHeight = vecPanelEnd.y - interfaceComponent.BottomMargin - vecStart.y;
                 }
             }
 
-            // The start position is computed twice here, and each call walks the whole parent
-            // chain again.
-            return new TV_2DVECTOR(CalculateComponentStartPosition(screenSize, interfaceComponent, Interface).x + componentWidth,
-                CalculateComponentStartPosition(screenSize, interfaceComponent, Interface).y + componentHeight);
+            return new TV_2DVECTOR(vecStart.x + componentWidth, vecStart.y + componentHeight);
         }
 
         public static void DrawText(Core core, TV_2DVECTOR screenSize)
