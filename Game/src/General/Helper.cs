@@ -39,7 +39,7 @@ namespace Game.General
         }
 
         /// <summary>
-        /// The mod file, read as ColonyGamesHandler reads it.
+        /// The mod file; a null resolver stops external DTDs and entities from being fetched.
         /// </summary>
         public static XmlDocument LoadModFile(string gamePath, string modFile)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Game.BO;
+using Game.General;
 
 namespace Game.Handlers
 {
@@ -12,11 +13,8 @@ namespace Game.Handlers
 
         public void Load(string gamePath, string modFile)
         {
-            XmlDocument doc = new XmlDocument();
-            // A null resolver stops external DTDs and entities from being fetched.
-            doc.XmlResolver = null;
             // A missing or malformed file throws here.
-            doc.Load(gamePath + "\\Mods\\" + modFile);
+            XmlDocument doc = Helper.LoadModFile(gamePath, modFile);
 
             if (doc.DocumentElement != null)
             {
