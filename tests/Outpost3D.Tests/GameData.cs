@@ -70,14 +70,20 @@ namespace Outpost3D.Tests
         /// <summary>One pass of Form1's loop over the menus: events, then the 2D and text drawing.</summary>
         public void Frame(int x, int y, bool b1)
         {
+            Mouse(x, y, b1);
+            GISS.CheckEvents(Core, Screen, Input, State, Info, Settings, Mods);
+            GISS.Draw2D(Core, Input, Textures, Screen);
+            GISS.DrawText(Core, Screen);
+        }
+
+        /// <summary>The mouse as InputHandler.UpdateUserInput reads it: a release ends the press.</summary>
+        public void Mouse(int x, int y, bool b1)
+        {
             Input.MX = x;
             Input.MY = y;
             Input.B1 = b1;
             if (!b1)
                 Input.B1Pressed = false;
-            GISS.CheckEvents(Core, Screen, Input, State, Info, Settings, Mods);
-            GISS.Draw2D(Core, Input, Textures, Screen);
-            GISS.DrawText(Core, Screen);
         }
 
         /// <summary>A list row is as high as "abc" in the list's font.</summary>

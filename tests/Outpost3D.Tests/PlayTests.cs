@@ -91,11 +91,7 @@ namespace Outpost3D.Tests
 
         private void Mouse(int x, int y, bool b1)
         {
-            Input.MX = x;
-            Input.MY = y;
-            Input.B1 = b1;
-            if (!b1)
-                Input.B1Pressed = false;
+            _data.Mouse(x, y, b1);
             Input.UpdatePicking(Core.Scene);
         }
 
