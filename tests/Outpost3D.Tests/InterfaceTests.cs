@@ -142,7 +142,8 @@ namespace Outpost3D.Tests
             _game.Click(400, 260);
             // The campaign panel (420 by 300) spans x 190-610, y 150-450.
             _game.Click(480, 205);
-            _game.Click(540, 275);
+            // Hard's box, the 13 by 12 image at the start of its button (x 470, y 265).
+            _game.Click(476, 271);
             Assert.Equal(2, _game.Info.SelectedColonyID);
             Assert.Equal("hard", _game.Info.DifficultyLevel);
             Assert.False(InterfaceHandler.GetRadioButtonById("rdoColony1").Selected);
